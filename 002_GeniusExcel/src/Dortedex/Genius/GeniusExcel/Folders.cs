@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+
+namespace Dortedex.Genius.GeniusExcel
+{
+    public class Folders
+    {
+        public static string ApplicationData_GeniusExcel
+        {
+            get
+            {
+                // The path ends with a backslash so callers can append names directly, for example
+                // "Logs\\" or a file name.
+                string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Kodi\KodiakExcel\";
+
+                // A failure to create the folder is ignored, and the path is still returned.
+                try
+                {
+                    if (!Directory.Exists(appDataPath))
+                    {
+                        Directory.CreateDirectory(appDataPath);
+                    }
+                }
+
+                catch (Exception)
+                {
+                }
+
+                return appDataPath;
+            }
+        }
+    }
+}

@@ -1,0 +1,84 @@
+namespace GeniusExcel.Core.BusinessObjects
+{
+    using System;
+
+    using System.Reflection;
+    using System.Diagnostics;
+    using System.Management;
+    using GeniusExcel.Core.ExcelASMX;
+    using GenisExcel.Core;
+
+    public class SystemInfoService
+    {
+        /// <summary>
+        /// Gets the system info.
+        /// </summary>
+        public SystemInfo GetSystemInfo()
+        {
+            SystemInfo info = new SystemInfo();
+            info.OperatingSystem = GetOSVersionAndCaption();
+            // Sends the hash of the machine name rather than the name itself; String.GetHashCode
+            // is not guaranteed to stay the same across .NET versions or processes.
+            info.MachineName = Environment.MachineName.GetHashCode().ToString(); ;
+            
+            try
+            {
+                // On failure, the exception message is stored in place of the version so the info
+                // can still be sent.
+                FileVersionInfo fileVersionInfo = Process.GetCurrentProcess().MainModule.FileVersionInfo;
+                info.OtherInformation = "Excel " + fileVersionInfo.FileVersion;
+            }
+            catch (Exception ex0)
+            {
+                info.OtherInformation = ex0.Message;
+            }
+
+            // The bitness suffix is added even after a failure message.
+            if (ExcelUtils.Is64BitExcel)
+            {
+                info.OtherInformation += " 64 bit";
+            }
+            else
+            {
+                info.OtherInformation += " 32 bit";
+            }
+
+            try
+            {
+                Version v1 = Assembly.GetExecutingAssembly().GetName().Version;
+                info.ApplicationVerion = "Kodiak Excel " + v1.Major.ToString() + "." + v1.Minor.ToString() + "." + v1.Build.ToString();
+            }
+            catch (Exception ex2)
+            {
+               info.ApplicationVerion = ex2.Message;
+            }
+
+            return info;
+        }
+
+        /// <summary>
+        /// Gets the operating system caption and version.
+        /// </summary>
+        private string GetOSVersionAndCaption()
+        {
+            string osVersion = String.Empty;
+
+            // Errors are swallowed, leaving an empty string; with several rows, the last one wins.
+            ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"SELECT Caption, Version FROM Win32_OperatingSystem");
+
+            try
+            {
+                foreach (ManagementObject os in searcher.Get())
+                {
+                    string ver = os["Version"].ToString();
+                    osVersion = os["Caption"].ToString() + " " + ver;
+                }
+            }
+            catch { }
+
+            return osVersion;
+
+        }
+
+    }
+}
