@@ -4,6 +4,7 @@ using System.Net;
 using System.Web.Services.Protocols;
 using Dortedex.Genius.GeniusExcel;
 using GeniusExcel.Core.Logging;
+using Logger = GeniusExcel.Core.Logging.Logger;
 using GeniusExcel.Core.MetaDataASMX;
 
 namespace GeniusExcel.Core.BusinessObjects

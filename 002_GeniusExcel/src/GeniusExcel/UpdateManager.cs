@@ -6,6 +6,7 @@ using Dortedex.Genius.GeniusExcel;
 using GeniusExcel.Core.BusinessObjects;
 using GeniusExcel.Core.ExcelASMX;
 using GeniusExcel.Core.Logging;
+using Logger = GeniusExcel.Core.Logging.Logger;
 
 namespace GeniusExcel
 {

@@ -3,6 +3,7 @@ using System.Collections.Concurrent;
 using System.IO;
 using Dortedex.Genius.GeniusExcel;
 using GeniusExcel.Core.Logging;
+using Logger = GeniusExcel.Core.Logging.Logger;
 
 namespace GeniusExcel.Functions
 {

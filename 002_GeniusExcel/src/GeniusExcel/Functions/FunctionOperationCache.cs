@@ -4,6 +4,7 @@ using System.Text;
 using Dortedex.Genius.GeniusExcel;
 using GeniusExcel.Core.Cache;
 using GeniusExcel.Core.Logging;
+using Logger = GeniusExcel.Core.Logging.Logger;
 using System.Diagnostics;
 using System.IO;
 using GeniusExcel.Core.Helpers;

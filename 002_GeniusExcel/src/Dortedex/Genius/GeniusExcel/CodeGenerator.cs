@@ -11,7 +11,7 @@ namespace Dortedex.Genius.GeniusExcel
 {
 	/// <summary>
 	/// Builds the Excel-DNA .dna file: a C# project in CDATA whose class exposes one worksheet
-	/// function per enabled Get operation, plus internal helpers.
+	/// function per enabled Function operation, plus internal helpers.
 	/// </summary>
 	public class CodeGenerator
 	{
@@ -58,8 +58,8 @@ namespace Dortedex.Genius.GeniusExcel
 					{
 						foreach (Operation operation in service.Operations.Values) 
 						{
-							// Only Get operations with a non-void return type become functions.
-							if (operation.OperationType == OperationType.Get && 
+							// Only Function operations with a non-void return type become functions.
+							if (operation.OperationType == OperationType.Function && 
 							    operation.DataType.ToLower().IndexOf("void") == -1)
 							{
 								string operationName = operation.Name;

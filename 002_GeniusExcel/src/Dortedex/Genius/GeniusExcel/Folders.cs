@@ -29,5 +29,40 @@ namespace Dortedex.Genius.GeniusExcel
                 return appDataPath;
             }
         }
+
+        public static string LogsFolder
+        {
+            get { return CreateFolder(ApplicationData_GeniusExcel + @"Logs\"); }
+        }
+
+        public static string QueryCache
+        {
+            get { return CreateFolder(ApplicationData_GeniusExcel + @"QueryCache\"); }
+        }
+
+        public static string FunctionCache
+        {
+            get { return CreateFolder(ApplicationData_GeniusExcel + @"FunctionCache\"); }
+        }
+
+        /// <summary>
+        /// As for ApplicationData_GeniusExcel, a failure to create the folder is ignored, and the
+        /// path is still returned.
+        /// </summary>
+        private static string CreateFolder(string path)
+        {
+            try
+            {
+                if (!Directory.Exists(path))
+                {
+                    Directory.CreateDirectory(path);
+                }
+            }
+            catch (Exception)
+            {
+            }
+
+            return path;
+        }
     }
 }

@@ -82,11 +82,12 @@ namespace Dortedex.Genius.GeniusExcel
         /// <summary>
         /// Updates the C# code dynamically in order to generate implementations of Genius functions.
         /// </summary>
-        public static void UpdateDna()
+        /// <returns>Whether the written code differs from what the file held.</returns>
+        public static bool UpdateDna()
         {
             string code = CodeGenerator.Generate(servers);
 
-            UpdateDnaFile(code);
+            bool modified = UpdateDnaFile(code);
 
             // The flag is set before the events are raised, so handlers that read ShouldReloadXll
             // already see true.
@@ -100,9 +101,10 @@ namespace Dortedex.Genius.GeniusExcel
             {
                 OnChange();
             }
+            return modified;
         }
 
-        private static void UpdateDnaFile(string code)
+        private static bool UpdateDnaFile(string code)
         {
             string fileName = string.Empty;
 
@@ -117,12 +119,15 @@ namespace Dortedex.Genius.GeniusExcel
                 fileName = Files.ExcelDna_Target;
             }
 
+            bool modified = !File.Exists(fileName) || File.ReadAllText(fileName) != code;
+
             // Passing false for append overwrites the whole file, so no functions from an earlier
             // generation are left behind.
             using (StreamWriter sw = new StreamWriter(fileName, false, Encoding.UTF8))
             {
                 sw.Write(code);
             }
+            return modified;
         }
 
         public static Server GetServer(string serverNamespace)

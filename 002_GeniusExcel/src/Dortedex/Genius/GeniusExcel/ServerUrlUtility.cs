@@ -111,7 +111,7 @@ namespace Dortedex.Genius.GeniusExcel
             }
             catch (Exception ex)
             {
-                Logger.Error(ex);
+                global::GeniusExcel.Core.Logging.Logger.Error(ex);
                 return "There was an error:" + ex.Message;
             }
         }
@@ -156,7 +156,7 @@ namespace Dortedex.Genius.GeniusExcel
 
                 //check for new url for connecting to excel server.
                 newUrl = url.Substring(0, url.Length - "webservicesserver/".Length) + "webservices/excelservice.asmx";
-                if (ConnectionAgent.URLIsValid(newUrl))
+                if (IsValidGeniusExcelUrl(newUrl))
                 {
                     return newUrl;
                 }
@@ -176,14 +176,14 @@ namespace Dortedex.Genius.GeniusExcel
 
                 //new url to the excel service.
                 newUrl = url + "excelservice.asmx";
-                if (ConnectionAgent.URLIsValid(newUrl))
+                if (IsValidGeniusExcelUrl(newUrl))
                 {
                     return newUrl;
                 }
 
                 //check for new metadata location.
                 newUrl = url + "metadata.asmx";
-                if (ConnectionAgent.URLIsValid(newUrl))
+                if (IsValidGeniusExcelUrl(newUrl))
                 {
                     return newUrl;
                 }
@@ -201,21 +201,21 @@ namespace Dortedex.Genius.GeniusExcel
             
             //check if using new url structure 115.5
             newUrl = url + "webservices/excelservice.asmx";
-            if (ConnectionAgent.URLIsValid(newUrl))
+            if (IsValidGeniusExcelUrl(newUrl))
             {
                 return newUrl;
             }
   
             //check if using new url structure 115.5
             newUrl = url + "webservices/metadata.asmx";
-            if (ConnectionAgent.URLIsValid(newUrl))
+            if (IsValidGeniusExcelUrl(newUrl))
             {
                 return newUrl;
             }
 
             //check other structure
             newUrl = url + "webservicesserver/metadata.asmx";
-            if (ConnectionAgent.URLIsValid(newUrl))
+            if (IsValidGeniusExcelUrl(newUrl))
             {
                 return newUrl;
             }

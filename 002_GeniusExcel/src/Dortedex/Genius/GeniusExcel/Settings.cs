@@ -101,6 +101,19 @@ namespace Dortedex.Genius.GeniusExcel
             }
         }
 
+        public static bool DisableCache
+        {
+            get { return useroptions.DisableCache; }
+            set
+            {
+                if (useroptions.DisableCache != value)
+                {
+                    useroptions.DisableCache = value;
+                    hasChanged = true;
+                }
+            }
+        }
+
         #endregion
 
         #region Public methods

@@ -5,7 +5,6 @@ namespace GeniusExcel.Core.BusinessObjects
     using GeniusExcel.Core;
     using GeniusExcel.Core.Logging;
     using System.Web.Services.Protocols;
-    using GenisExcel.Core;
 
     /// <summary>
     /// Keeps one authentication service per URL across the process, so sessions are shared between
@@ -44,6 +43,21 @@ namespace GeniusExcel.Core.BusinessObjects
                     authService = authenticationServices[url];
                 }
                 return authService;
+            }
+        }
+
+        /// <summary>
+        /// Lets the clients already made for that URL take the current proxy settings.
+        /// </summary>
+        public static void SetProxies(string url)
+        {
+            lock (monitor)
+            {
+                AuthenticationService authService;
+                if (!string.IsNullOrEmpty(url) && authenticationServices.TryGetValue(url, out authService))
+                {
+                    authService.SetProxies();
+                }
             }
         }
     }

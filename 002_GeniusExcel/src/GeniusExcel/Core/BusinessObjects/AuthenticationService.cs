@@ -8,9 +8,9 @@ namespace GeniusExcel.Core.BusinessObjects
     using GeniusExcel.Core.ExcelASMX;
     using GeniusExcel.Core.UserAccessASMX;
     using System.Web.Services.Protocols;
-    using Dortedex.Utility;
     using GeniusExcel.Core.Logging;
-    using GenisExcel.Core;
+    using Logger = GeniusExcel.Core.Logging.Logger;
+    using GeniusExcel.Core;
     using Newtonsoft.Json;
 
     /// <summary>
@@ -105,6 +105,22 @@ namespace GeniusExcel.Core.BusinessObjects
             userAccess = null;
             excelService = null;
             RefreshSessionID();
+        }
+
+        /// <summary>
+        /// Gives the clients already made the current proxy settings.
+        /// </summary>
+        public void SetProxies()
+        {
+            if (userAccess != null)
+            {
+                ProxyUtility.ConfigureProxy(userAccess);
+                userAccess.Proxy.Credentials = CredentialCache.DefaultCredentials;
+            }
+            if (excelService != null)
+            {
+                ProxyUtility.ConfigureProxy(excelService);
+            }
         }
 
         private void InitializePaths(string url)

@@ -4,7 +4,6 @@ namespace GeniusExcel.Core.BusinessObjects
     using GeniusExcel.Core;
     using GeniusExcel.Core.ExcelASMX;
     using Dortedex.Genius.GeniusExcel;
-    using Dortedex.Utility;
     using System.Net;
     using System.Web.Services.Protocols;
     using System.Diagnostics;

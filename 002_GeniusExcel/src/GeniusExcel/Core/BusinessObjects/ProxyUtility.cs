@@ -3,7 +3,7 @@ namespace GeniusExcel.Core.BusinessObjects
     using System;
     using System.Net;
     using System.Web.Services.Protocols;
-    using GenisExcel.Core;
+    using GeniusExcel.Core;
 
     public class ProxyUtility
     {

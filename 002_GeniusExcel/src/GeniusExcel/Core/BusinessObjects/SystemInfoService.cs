@@ -6,7 +6,7 @@ namespace GeniusExcel.Core.BusinessObjects
     using System.Diagnostics;
     using System.Management;
     using GeniusExcel.Core.ExcelASMX;
-    using GenisExcel.Core;
+    using GeniusExcel.Core;
 
     public class SystemInfoService
     {

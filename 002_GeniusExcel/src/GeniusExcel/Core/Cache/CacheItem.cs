@@ -4,7 +4,7 @@ namespace GeniusExcel.Core.Cache
     using System.Data;
     using Newtonsoft.Json;
     using Newtonsoft.Json.Converters;
-    using GenisExcel.Core;
+    using GeniusExcel.Core;
     /// <summary>
     /// Short JSON names keep the serialized cache files small; DataSet is not serialized.
     /// </summary>

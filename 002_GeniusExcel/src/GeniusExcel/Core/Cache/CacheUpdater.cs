@@ -7,8 +7,9 @@ namespace GeniusExcel.Core.Cache
     using GeniusExcel.Core.BusinessObjects;
     using GeniusExcel.Core.ExcelASMX;
     using GeniusExcel.Core.Logging;
+    using Logger = GeniusExcel.Core.Logging.Logger;
     using Dortedex.Genius.GeniusExcel;
-    using GenisExcel.Core;
+    using GeniusExcel.Core;
 
     /// <summary>
     /// Report is never written in the shown code, so it stays empty.

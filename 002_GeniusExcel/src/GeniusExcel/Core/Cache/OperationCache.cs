@@ -6,7 +6,8 @@ namespace GeniusExcel.Core.Cache
     using System.Text;
     using System.Collections.Concurrent;
     using GeniusExcel.Core.Logging;
-    using GenisExcel.Core;
+    using Logger = GeniusExcel.Core.Logging.Logger;
+    using GeniusExcel.Core;
     public class OperationCache
     {
         protected Operation operation;

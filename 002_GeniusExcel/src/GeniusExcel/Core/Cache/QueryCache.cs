@@ -5,9 +5,10 @@ namespace GeniusExcel.Core.Cache
     using Dortedex.Genius.GeniusExcel;
     using System.Data;
     using GeniusExcel.Core.Logging;
+    using Logger = GeniusExcel.Core.Logging.Logger;
     using System.Collections.Generic;
     using System.IO;
-    using GenisExcel.Core;
+    using GeniusExcel.Core;
     /// <summary>
     /// Holds one QueryOperationCache per operation, keyed by ServiceID.Name.
     /// </summary>

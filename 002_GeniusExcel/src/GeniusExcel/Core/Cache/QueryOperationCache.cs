@@ -131,7 +131,7 @@ namespace GeniusExcel.Core.Cache
 					// enumerated while SaveCacheItem runs.
 					foreach (CacheItem cacheItem in this.items.Values)
 					{
-						if (!ShouldSaveToFile(cacheItem))
+						if (ShouldSaveToFile(cacheItem))
 						{
 							list.Add(cacheItem);
 						}

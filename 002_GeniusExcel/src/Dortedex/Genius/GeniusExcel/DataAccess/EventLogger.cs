@@ -53,8 +53,8 @@ namespace Dortedex.Genius.GeniusExcel.DataAccess
             }
             catch (Exception exception)
             {
-                // Failures are reported through Logging.Logger instead of being thrown.
-                Logging.Logger.LogException("OperationLogger: Could not save log operation log.", exception);
+                // Failures are reported through GeniusExcel.Core.Logging.Logger instead of being thrown.
+                global::GeniusExcel.Core.Logging.Logger.Error("OperationLogger: Could not save log operation log.", exception);
             }
         }
 
