@@ -1,0 +1,56 @@
+using System;
+using System.Collections;
+using System.Configuration.Install;
+using System.IO;
+using System.Linq;
+using Microsoft.Win32;
+using RegistryAction;
+using Xunit;
+
+namespace GeniusExcel.Tests
+{
+    public class RegistryActionTests
+    {
+        [Fact]
+        public void InstallWritesTheOpenValuesOnceAndUninstallRemovesThem()
+        {
+            string eventLogs = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + eventLogs);
+            string sid = "S-1-5-21-" + Guid.NewGuid().ToString("N");
+            string userName = "user" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            RegistryKey users = RegistryKey.OpenBaseKey(RegistryHive.Users, RegistryView.Default);
+            try
+            {
+                using (RegistryKey volatileKey = users.CreateSubKey(sid + @"\Volatile Environment"))
+                {
+                    volatileKey.SetValue("USERNAME", userName.ToUpper());
+                    volatileKey.SetValue("APPDATA", "/home/" + userName + "/AppData");
+                }
+                users.CreateSubKey(sid + @"\" + Constants.EXCELOPTIONS_2016).Close();
+                users.CreateSubKey(sid + @"\Other").SetValue("USERNAME", userName);
+
+                RegisterXllAddinInstaller installer = new RegisterXllAddinInstaller();
+                installer.Context = new InstallContext(null, new[] { "logOnUser=" + userName });
+                installer.Install(new Hashtable());
+                installer.Install(new Hashtable());
+
+                RegistryKey options = users.OpenSubKey(sid + @"\" + Constants.EXCELOPTIONS_2016);
+                string[] opens = options.GetValueNames().Where(n => n.ToUpper().StartsWith("OPEN")).Select(n => options.GetValue(n).ToString()).ToArray();
+                string appData = "\"/home/" + userName + "/AppData\\Kodi\\KodiakExcel\\";
+                Assert.Equal(2, opens.Length);
+                Assert.Contains(appData + "GeniusFunctions.xll\"", opens);
+                Assert.Contains(appData + "GeniusFunctions.IntelliSense.xll\"", opens);
+
+                options.Close();
+                installer.Uninstall(null);
+                options = users.OpenSubKey(sid + @"\" + Constants.EXCELOPTIONS_2016);
+                Assert.DoesNotContain(options.GetValueNames(), n => n.ToUpper().StartsWith("OPEN"));
+                Assert.True(Directory.Exists(eventLogs));
+            }
+            finally
+            {
+                users.DeleteSubKeyTree(sid, false);
+            }
+        }
+    }
+}

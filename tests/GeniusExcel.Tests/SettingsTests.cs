@@ -1,0 +1,44 @@
+using System.Net;
+using Dortedex.Genius.GeniusExcel;
+using GeniusExcel.Core.BusinessObjects;
+using GeniusExcel.Core.ExcelASMX;
+using Xunit;
+
+namespace GeniusExcel.Tests
+{
+    public class SettingsTests
+    {
+        [Fact]
+        public void ProxySettingsAreSavedLoadedAndReachTheClients()
+        {
+            try
+            {
+                Settings.UseCustomProxy = true;
+                Settings.ProxyAddress = "http://127.0.0.1:3128";
+                Settings.ProxyBypassOnLocall = true;
+                Settings.ProxyBypassList = "intranet;other";
+                Settings.Save();
+                Settings.UseCustomProxy = false;
+                Settings.Load();
+                Assert.True(Settings.UseCustomProxy);
+
+                ExcelService client = new ExcelService();
+                ProxyUtility.ConfigureProxy(client);
+                WebProxy proxy = (WebProxy)client.Proxy;
+                Assert.Equal("http://127.0.0.1:3128/", proxy.Address.ToString());
+                Assert.True(proxy.BypassProxyOnLocal);
+                Assert.Equal(new[] { "intranet", "other" }, proxy.BypassList);
+
+                Settings.UseCustomProxy = false;
+                ProxyUtility.ConfigureProxy(client);
+                Assert.Null(((WebProxy)client.Proxy).Address);
+                Assert.Null(ProxyUtility.CreateProxy());
+            }
+            finally
+            {
+                Settings.UseCustomProxy = false;
+                Settings.Save();
+            }
+        }
+    }
+}
