@@ -1,0 +1,16 @@
+// Stand-in for the Genius server's useraccess.asmx (Windows logon): a plain sign-in stand-in
+// that accepts the caller.
+using System.Web.Services;
+
+namespace GeniusServer
+{
+    [WebService(Namespace = "http://tempuri.org/")]
+    public class UserAccess : WebService
+    {
+        [WebMethod]
+        public string LogOn(string applicationID) { return Sessions.Issue("windows"); }
+
+        [WebMethod]
+        public string GetAccessKey() { return Sessions.Issue("windows"); }
+    }
+}
