@@ -9,6 +9,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using GeniusExcel.Core.BusinessObjects;
+using GeniusExcel.Core.Cache;
 
 namespace GeniusExcel.Functions
 {
@@ -39,6 +40,11 @@ namespace GeniusExcel.Functions
         /// Stores a value, set from the settings if calls to Genius (to server, no cache) should be logged
         /// </summary>
         private static bool logCalls = false;
+
+        /// <summary>
+        /// The results of the function operations, kept for each operation's cache duration
+        /// </summary>
+        private static FunctionCache functionCache = new FunctionCache();
 
         /// <summary>
         /// Used for synchronizing threads
@@ -187,7 +193,7 @@ namespace GeniusExcel.Functions
                     return ExcelError.ExcelErrorName;
 
                 // check cache
-                result = CacheAgent.Get(operation.ID, parameters);
+                result = functionCache.GetValue(operation, parameters);
 
                 // A null from the cache means a miss; a cached null result comes back as the
                 // NULLVALUE marker instead.
@@ -199,16 +205,9 @@ namespace GeniusExcel.Functions
                     {
                         OperationLogger.LogOperationCall(operationName, parameters, result, stopwatch.Elapsed.TotalSeconds, fromCache);
                     }
-                    // Operations not marked IsCached still get cached for 15 seconds; for example,
-                    // CacheDuration 60 with IsCached false gives 15.
-                    int duration = DEFAULT_CACHE_DURATION;
-
-                    if (operation.IsCached)
-                        duration = operation.CacheDuration;
-
-                    // add to cache
-                    // 15 seconds is the default cache duration
-                    CacheAgent.Add(operation.ID, duration, parameters, result);
+                    // add to cache: operations not marked IsCached still get cached for 15 seconds;
+                    // for example, CacheDuration 60 with IsCached false gives 15.
+                    functionCache.Insert(operation, parameters, result);
                 }
                 else
                 {
@@ -285,8 +284,10 @@ namespace GeniusExcel.Functions
         /// <param name="serverId">Server Id</param>
         /// <param name="sericeId">Service Id</param>
         /// <param name="operationId">Operation id</param>
-        /// <param name="duration">String ofseconds that the cache should become in (String becuase of error in Excel .NET</param>
-        public static void ChangeCacheDuration(string serverId, string sericeId, string operationId, string duration)
+        /// <param name="duration">String ofseconds that the cache should become in (String becuase of error in Excel .NET), or "invalidate" to drop the operation's cached results</param>
+        /// <param name="expirationTime">Time of day ("HH:mm") at which cached results expire, or empty</param>
+        /// <param name="cachePastDatesOnly">"True" to keep results for today or later dates only for the default duration</param>
+        public static void ChangeCacheDuration(string serverId, string sericeId, string operationId, string duration, string expirationTime, string cachePastDatesOnly)
         {
             try
             {
@@ -295,9 +296,17 @@ namespace GeniusExcel.Functions
 
                 if (operation != null)
                 {
+                    if (duration == CacheConstants.INVALIDATE)
+                    {
+                        functionCache.Clear(operation);
+                        return;
+                    }
+
                     // change cache duration
                     int seconds = int.Parse(duration);
                     operation.CacheDuration = seconds;
+                    operation.ExpirationTime = expirationTime;
+                    operation.CachePastDatesOnly = bool.Parse(cachePastDatesOnly);
                 }
             }
             catch (Exception)
@@ -314,12 +323,20 @@ namespace GeniusExcel.Functions
             {
                 // Failures are ignored, so a worksheet call to clear the cache never raises an
                 // error in Excel.
-                CacheAgent.ClearFunctions();
+                functionCache.ClearAll();
             }
             catch (Exception)
             {
                 // do nothing
             }
+        }
+
+        /// <summary>
+        /// Shuts the function cache down, saving to disk the results that should outlive Excel
+        /// </summary>
+        public static void ShutDownFunctions()
+        {
+            functionCache.ShutDown();
         }
 
         /// <summary>

@@ -48,6 +48,8 @@ namespace Dortedex.Genius.GeniusExcel
             builder.AppendLine();
             builder.AppendLine(GenerateSetLogOperationCalls());
             builder.AppendLine();
+            builder.AppendLine(GenerateShutDownFunctions());
+            builder.AppendLine();
 
 			
 			foreach (Server server in servers.Values) 
@@ -119,11 +121,11 @@ namespace Dortedex.Genius.GeniusExcel
         private static string GenerateChangeCacheDuration()
         {
             string result = @"[ExcelFunction(Name = ""ChangeCacheDuration"", Description = ""Internal Use"")]" + Environment.NewLine +
-                "public static object ChangeCacheDuration(string serverId, string serviceId, string operationId, string duration)\n" +
+                "public static object ChangeCacheDuration(string serverId, string serviceId, string operationId, string duration, string expirationTime, string cachePastDatesOnly)\n" +
             "{\n" +
                 "\ttry\n" +
                 "\t{\n" +
-                    "\t\tExecutor.ChangeCacheDuration(serverId, serviceId, operationId, duration);\n" +
+                    "\t\tExecutor.ChangeCacheDuration(serverId, serviceId, operationId, duration, expirationTime, cachePastDatesOnly);\n" +
                     "\t\treturn 1;\n" +
                 "\t}\n" +
                 "\tcatch (Exception ex)\n" +
@@ -184,6 +186,26 @@ namespace Dortedex.Genius.GeniusExcel
                             "\ttry\n" +
                             "\t{\n" +
                             "\t\tExecutor.SaveGeniusLogs();\n" +
+                            "\t\treturn 1;\n" +
+                            "\t}\n" +
+                            "\tcatch (Exception ex)\n" +
+                            "\t{\n" +
+                            "\t\tSystem.Diagnostics.Debug.WriteLine(ex.ToString());\n" +
+                            "\t\treturn ExcelDna.Integration.ExcelError.ExcelErrorValue;\n" +
+                            "\t}\n" +
+                            "}";
+
+            return result;
+        }
+
+        private static string GenerateShutDownFunctions()
+        {
+            string result = @"[ExcelFunction(Name = ""ShutDownFunctions"", Description = ""Internal Use"")]" + Environment.NewLine +
+                            "public static object ShutDownFunctions()\n" +
+                            "{\n" +
+                            "\ttry\n" +
+                            "\t{\n" +
+                            "\t\tExecutor.ShutDownFunctions();\n" +
                             "\t\treturn 1;\n" +
                             "\t}\n" +
                             "\tcatch (Exception ex)\n" +
