@@ -1,6 +1,7 @@
 using GeniusExcel;
 using GeniusExcel.Controls;
 using GeniusExcel.Core.Logging;
+using Logger = GeniusExcel.Core.Logging.Logger;
 using Dortedex.Genius.GeniusExcel;
 using Microsoft.Office.Interop.Excel;
 using System;

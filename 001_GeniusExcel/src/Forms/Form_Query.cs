@@ -3,6 +3,7 @@ using Microsoft.Office.Interop.Excel;
 using Dortedex.Genius.GeniusExcel;
 using GeniusExcel.Code;
 using GeniusExcel.Core.Logging;
+using Logger = GeniusExcel.Core.Logging.Logger;
 
 using System;
 using System.Collections.Generic;
