@@ -1,5 +1,7 @@
 using System;
 using Dortedex.Genius.GeniusExcel;
+using GeniusExcel.Code;
+using GeniusExcel.Forms;
 using Excel = Microsoft.Office.Interop.Excel;
 
 namespace GeniusExcel
@@ -9,6 +11,8 @@ namespace GeniusExcel
     /// </summary>
     public partial class ThisAddIn
     {
+        private QueryServer queryServer;
+
         public ThisAddIn(Excel.Application application)
         {
             Application = application;
@@ -17,20 +21,70 @@ namespace GeniusExcel
 
         public Excel.Application Application { get; private set; }
 
+        /// <summary>
+        /// Starts the local query server that answers the Genius query tables.
+        /// </summary>
         public void Startup()
         {
+            queryServer = new QueryServer();
+            queryServer.Start();
         }
 
         /// <summary>
-        /// Saves what should outlive Excel: the functions' cache and logs, the settings and the
-        /// servers.
+        /// Stops the query server and saves what should outlive Excel: the caches, the functions'
+        /// logs, the settings and the servers.
         /// </summary>
         public void Shutdown()
         {
+            if (queryServer != null)
+            {
+                queryServer.Stop();
+                queryServer = null;
+            }
             VBAAgent.SaveLogs();
             VBAAgent.ShutDownFunctions();
             Settings.Save();
             MetaDataManager.SaveServers();
+        }
+
+        /// <summary>
+        /// Opens the query dialog for a new query on the operation, starting at the active cell.
+        /// </summary>
+        public void NewQuery(Operation operation)
+        {
+            using (Form_Query form = new Form_Query(operation))
+            {
+                form.ShowDialog();
+            }
+        }
+
+        /// <summary>
+        /// Opens the query dialog for the Genius query table at the active cell; false when there
+        /// is none.
+        /// </summary>
+        public bool EditQuery()
+        {
+            Excel.QueryTable table;
+            try
+            {
+                table = Application.ActiveCell.QueryTable;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+
+            string connection = table.Connection.ToString();
+            Operation operation = MetaDataManager.IsQueryConnectionAGeniusConnection(connection) ? MetaDataManager.GetOperationByConnection(connection) : null;
+            if (operation == null)
+            {
+                return false;
+            }
+            using (Form_Query form = new Form_Query(operation, new QueryInfo(connection), table))
+            {
+                form.ShowDialog();
+            }
+            return true;
         }
     }
 

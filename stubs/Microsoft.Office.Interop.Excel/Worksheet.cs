@@ -29,6 +29,29 @@ namespace Microsoft.Office.Interop.Excel
         public QueryTables QueryTables { get; private set; }
 
         /// <summary>
+        /// The smallest range that holds every cell with a value; A1 when there is none.
+        /// </summary>
+        public Range UsedRange
+        {
+            get
+            {
+                int row = int.MaxValue, column = int.MaxValue, lastRow = 1, lastColumn = 1;
+                foreach (KeyValuePair<long, Cell> cell in cells)
+                {
+                    if (cell.Value.Value != null)
+                    {
+                        int r = (int)(cell.Key >> 20), c = (int)(cell.Key & 0xFFFFF);
+                        row = Math.Min(row, r);
+                        column = Math.Min(column, c);
+                        lastRow = Math.Max(lastRow, r);
+                        lastColumn = Math.Max(lastColumn, c);
+                    }
+                }
+                return row == int.MaxValue ? Cell(1, 1) : new Range(this, row, column, lastRow, lastColumn);
+            }
+        }
+
+        /// <summary>
         /// The range with the autofilter, if any.
         /// </summary>
         public Range AutoFilterRange { get; internal set; }

@@ -367,7 +367,7 @@ namespace Dortedex.Genius.GeniusExcel
             {
                 // The query is read by position, not by key, so the order svr, svc, op is
                 // required. For example, "…/default.aspx?svr=S1&svc=Q&op=Get" gives S1, Q and Get.
-                int startPosition = connection.IndexOf(KEY_ASPX) + KEY_ASPX.Length;
+                int startPosition = connection.ToLower().IndexOf(KEY_ASPX) + KEY_ASPX.Length;
 
                 string query = connection.Substring(startPosition);
                 string[] qparts = query.Split('&');
