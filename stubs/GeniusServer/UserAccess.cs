@@ -7,8 +7,14 @@ namespace GeniusServer
     [WebService(Namespace = "http://tempuri.org/")]
     public class UserAccess : WebService
     {
+        /// <summary>
+        /// A server whose catalog says windowsLogOn="legacy" knows only the access key.
+        /// </summary>
         [WebMethod]
-        public string LogOn(string applicationID) { return Sessions.Issue("windows"); }
+        public string LogOn(string applicationID)
+        {
+            return Catalog.Load().Get("windowsLogOn") == "legacy" ? ExcelService.INVALID_USER : Sessions.Issue("windows");
+        }
 
         [WebMethod]
         public string GetAccessKey() { return Sessions.Issue("windows"); }

@@ -36,6 +36,9 @@ namespace GeniusExcel.Tests
             using (StandInServer stand = new StandInServer())
             {
                 Assert.True(SessionExceptionInformation.IsValidSessionId(new AuthenticationService(stand.Url, null, null, true).GetSessionId()));
+
+                stand.EditCatalog(c => c.SetAttributeValue("windowsLogOn", "legacy"));
+                Assert.True(SessionExceptionInformation.IsValidSessionId(new AuthenticationService(stand.Url, null, null, true).GetSessionId()));
             }
         }
     }
