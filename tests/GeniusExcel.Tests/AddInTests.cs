@@ -38,45 +38,52 @@ namespace GeniusExcel.Tests
             {
                 Server server;
                 ThisAddIn addIn = StartExcel(stand, out server);
-                Excel.Application excel = addIn.Application;
+                try
+                {
+                    Excel.Application excel = addIn.Application;
 
-                VBAAgent.SetSetHideErrors(true);
-                Assert.Equal(string.Empty, excel.Evaluate("=Divide(1,0)"));
-                VBAAgent.SetSetHideErrors(false);
-                Assert.Equal(ExcelError.ExcelErrorValue, excel.Evaluate("=Divide(1,0)"));
+                    VBAAgent.SetSetHideErrors(true);
+                    Assert.Equal(string.Empty, excel.Evaluate("=Divide(1,0)"));
+                    VBAAgent.SetSetHideErrors(false);
+                    Assert.Equal(ExcelError.ExcelErrorValue, excel.Evaluate("=Divide(1,0)"));
 
-                VBAAgent.SetLogOperationCalls(true);
-                excel.Evaluate("=Greeting(\"Cy\")");
-                VBAAgent.SetLogOperationCalls(false);
+                    VBAAgent.SetLogOperationCalls(true);
+                    excel.Evaluate("=Greeting(\"Cy\")");
+                    VBAAgent.SetLogOperationCalls(false);
 
-                Assert.Equal(4m, excel.Evaluate("=Divide(8,2)"));
-                FunctionTests.SetCompute(stand, "101", "none");
-                Assert.Equal(4m, excel.Evaluate("=Divide(8,2)"));
-                VBAAgent.ClearFunctions();
-                Assert.Equal(ExcelError.ExcelErrorNull, excel.Evaluate("=Divide(8,2)"));
-                FunctionTests.SetCompute(stand, "101", "divide");
-                VBAAgent.InvalidateCache(new Operation(stand.Namespace, "Finance", "101", "Divide", "", "System.Double", true, 0));
-                Assert.Equal(4m, excel.Evaluate("=Divide(8,2)"));
+                    Assert.Equal(4m, excel.Evaluate("=Divide(8,2)"));
+                    FunctionTests.SetCompute(stand, "101", "none");
+                    Assert.Equal(4m, excel.Evaluate("=Divide(8,2)"));
+                    VBAAgent.ClearFunctions();
+                    Assert.Equal(ExcelError.ExcelErrorNull, excel.Evaluate("=Divide(8,2)"));
+                    FunctionTests.SetCompute(stand, "101", "divide");
+                    VBAAgent.InvalidateCache(new Operation(stand.Namespace, stand.Finance, "101", "Divide", "", "System.Double", true, 0));
+                    Assert.Equal(4m, excel.Evaluate("=Divide(8,2)"));
 
-                // The add-in's own copy of the operation, with new cache settings.
-                Operation edited = new Operation(stand.Namespace, "Finance", "101", "Divide", "", "System.Double", true, 1) { ExpirationTime = "", CachePastDatesOnly = true };
-                VBAAgent.ChangeCache(edited);
-                Operation used = server.GetOperation("Finance", "Divide");
-                Assert.Equal(1, used.CacheDuration);
-                Assert.True(used.CachePastDatesOnly);
-                Assert.Equal(3m, excel.Evaluate("=Divide(9,3)"));
-                FunctionTests.SetCompute(stand, "101", "none");
-                Thread.Sleep(2100);
-                Assert.Equal(ExcelError.ExcelErrorNull, excel.Evaluate("=Divide(9,3)"));
-                FunctionTests.SetCompute(stand, "101", "divide");
+                    // The add-in's own copy of the operation, with new cache settings.
+                    Operation edited = new Operation(stand.Namespace, stand.Finance, "101", "Divide", "", "System.Double", true, 1) { ExpirationTime = "", CachePastDatesOnly = true };
+                    VBAAgent.ChangeCache(edited);
+                    Operation used = server.GetOperation(stand.Finance, "Divide");
+                    Assert.Equal(1, used.CacheDuration);
+                    Assert.True(used.CachePastDatesOnly);
+                    Assert.Equal(3m, excel.Evaluate("=Divide(9,3)"));
+                    FunctionTests.SetCompute(stand, "101", "none");
+                    Thread.Sleep(2100);
+                    Assert.Equal(ExcelError.ExcelErrorNull, excel.Evaluate("=Divide(9,3)"));
+                    FunctionTests.SetCompute(stand, "101", "divide");
 
-                VBAAgent.ChangeCache(new Operation(stand.Namespace, "Finance", "101", "Divide", "", "System.Double", true, 7200) { ExpirationTime = "" });
-                Assert.Equal(5m, excel.Evaluate("=Divide(10,2)"));
-                string cacheFile = Folders.FunctionCache + "Finance.Divide.json";
-                File.Delete(cacheFile);
-                addIn.Shutdown();
-                Assert.True(File.Exists(cacheFile));
-                Assert.Contains(OperationLogger.GetOperationCalls().Tables[0].Rows.Cast<System.Data.DataRow>(), r => (string)r["Operation"] == "Greeting" && (string)r["Parameters"] == "Cy");
+                    VBAAgent.ChangeCache(new Operation(stand.Namespace, stand.Finance, "101", "Divide", "", "System.Double", true, 7200) { ExpirationTime = "" });
+                    Assert.Equal(5m, excel.Evaluate("=Divide(10,2)"));
+                    string cacheFile = Folders.FunctionCache + stand.Finance + ".Divide.json";
+                    File.Delete(cacheFile);
+                    addIn.Shutdown();
+                    Assert.True(File.Exists(cacheFile));
+                    Assert.Contains(OperationLogger.GetOperationCalls().Tables[0].Rows.Cast<System.Data.DataRow>(), r => (string)r["Operation"] == "Greeting" && (string)r["Parameters"] == "Cy");
+                }
+                finally
+                {
+                    addIn.Shutdown();
+                }
             }
         }
 
@@ -137,7 +144,7 @@ namespace GeniusExcel.Tests
                 Process host = Process.Start(info);
                 string output = host.StandardOutput.ReadToEnd();
                 host.WaitForExit(60000);
-                Assert.Contains("=Divide(2,3) -> 0.666666", output);
+                Assert.True(output.Contains("=Divide(2,3) -> 0.666666"), output + host.StandardError.ReadToEnd());
                 Assert.Equal(0, host.ExitCode);
             }
         }

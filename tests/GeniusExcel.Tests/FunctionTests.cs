@@ -100,16 +100,16 @@ namespace GeniusExcel.Tests
                 Assert.Equal(4m, library.Call("Divide", 8.0, 2.0));
                 SetCompute(stand, "101", "none");
                 Assert.Equal(4m, library.Call("Divide", 8.0, 2.0));
-                Assert.Equal(1, library.Call("ChangeCacheDuration", stand.Namespace, "Finance", "101", "invalidate", "", ""));
+                Assert.Equal(1, library.Call("ChangeCacheDuration", stand.Namespace, stand.Finance, "101", "invalidate", "", ""));
                 Assert.Equal(ExcelError.ExcelErrorNull, library.Call("Divide", 8.0, 2.0));
                 SetCompute(stand, "101", "divide");
 
-                Assert.Equal(1, library.Call("ChangeCacheDuration", stand.Namespace, "Finance", "101", "-1", "", "False"));
-                Operation divide = server.GetOperation("Finance", "Divide");
+                Assert.Equal(1, library.Call("ChangeCacheDuration", stand.Namespace, stand.Finance, "101", "-1", "", "False"));
+                Operation divide = server.GetOperation(stand.Finance, "Divide");
                 Assert.Equal(-1, divide.CacheDuration);
                 Assert.Equal(5m, library.Call("Divide", 10.0, 2.0));
 
-                string cacheFile = Folders.FunctionCache + "Finance.Divide.json";
+                string cacheFile = Folders.FunctionCache + stand.Finance + ".Divide.json";
                 File.Delete(cacheFile);
                 Assert.Equal(1, library.Call("ShutDownFunctions"));
                 Assert.True(File.Exists(cacheFile));

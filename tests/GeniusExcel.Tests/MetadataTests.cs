@@ -52,16 +52,16 @@ namespace GeniusExcel.Tests
                 Assert.True(server.SupportsCache);
                 Assert.Equal("2.1.0", server.Version);
 
-                Operation prices = server.GetOperation("Finance", "Prices");
+                Operation prices = server.GetOperation(stand.Finance, "Prices");
                 Assert.Equal(OperationType.Query, prices.OperationType);
                 Assert.Equal(new[] { "Currency", "From" }, prices.InputParameters.Values.Select(p => p.Name));
                 Assert.Equal("System.DateTime", prices.InputParameters[1].DataType);
                 Assert.Equal(new[] { "Date", "Currency", "Price" }, prices.Columns.Values.Select(c => c.Name));
-                Assert.Equal(OperationType.Function, server.GetOperation("Finance", "Divide").OperationType);
-                Assert.Empty(server.GetOperation("Finance", "Divide").Columns);
+                Assert.Equal(OperationType.Function, server.GetOperation(stand.Finance, "Divide").OperationType);
+                Assert.Empty(server.GetOperation(stand.Finance, "Divide").Columns);
 
                 Server stored = GeniusDataDALC.GetServers().Single(s => s.Namespace == stand.Namespace);
-                Assert.Equal(7200, stored.GetOperation("Finance", "Divide").CacheDuration);
+                Assert.Equal(7200, stored.GetOperation(stand.Finance, "Divide").CacheDuration);
                 Assert.Contains("Divide(", File.ReadAllText(DnaFile));
 
                 UpdateManager again = new UpdateManager(server);
@@ -98,14 +98,14 @@ namespace GeniusExcel.Tests
             using (StandInServer stand = new StandInServer())
             {
                 Server server = MetadataUpdateTests.SaveAndUpdate(stand);
-                Operation divide = server.GetOperation("Finance", "Divide");
+                Operation divide = server.GetOperation(stand.Finance, "Divide");
                 divide.LastInvalidated = new DateTime(2019, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
                 List<Operation> updated = new CacheUpdater().UpdateCache();
                 Assert.Equal(new[] { divide }, updated);
                 Assert.Equal(new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc), divide.LastInvalidated);
                 Server stored = GeniusDataDALC.GetServers().Single(s => s.Namespace == stand.Namespace);
-                Assert.Equal(new DateTime(2020, 1, 1), stored.GetOperation("Finance", "Divide").LastInvalidated.Value.ToUniversalTime());
+                Assert.Equal(new DateTime(2020, 1, 1), stored.GetOperation(stand.Finance, "Divide").LastInvalidated.Value.ToUniversalTime());
 
                 // Nothing newer than what the operations know.
                 Assert.Empty(new CacheUpdater().UpdateCache(server));

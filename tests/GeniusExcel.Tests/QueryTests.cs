@@ -29,7 +29,7 @@ namespace GeniusExcel.Tests
                 try
                 {
                     WebClient client = new WebClient { Proxy = null };
-                    string url = "http://localhost:7982/GeniusExcel/Default.aspX?svr=" + stand.Namespace + "&svc=Finance&op=Prices&cols=2,0&sort=Price%20Desc&p0=EUR&pd1=45000";
+                    string url = "http://localhost:7982/GeniusExcel/Default.aspX?svr=" + stand.Namespace + "&svc=" + stand.Finance + "&op=Prices&cols=2,0&sort=Price%20Desc&p0=EUR&pd1=45000";
                     string[][] expected =
                     {
                         new[] { "Price", "Date" }, new[] { "5.3", "2023-03-18" }, new[] { "4.3", "2023-03-16" },
@@ -150,7 +150,7 @@ namespace GeniusExcel.Tests
                     sheet.get_Range("D1", Type.Missing).Value2 = 45000.0;
                     sheet.get_Range("D1", Type.Missing).NumberFormat = "dd/mm/yyyy";
                     sheet.get_Range("B2", Type.Missing).Select();
-                    Operation prices = server.GetOperation("Finance", "Prices");
+                    Operation prices = server.GetOperation(stand.Finance, "Prices");
 
                     Drive(() => addIn.NewQuery(prices),
                         OnDialog(form =>

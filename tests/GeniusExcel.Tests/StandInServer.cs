@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Xml.Linq;
@@ -14,6 +15,12 @@ namespace GeniusExcel.Tests
     public sealed class StandInServer : IDisposable
     {
         public readonly string Namespace = "T" + Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        /// <summary>
+        /// The catalog's Finance service, under a name of its own: the result caches know an
+        /// operation by its service and name.
+        /// </summary>
+        public readonly string Finance = "Finance" + Guid.NewGuid().ToString("N").Substring(0, 8);
         public readonly string CatalogFile = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xml");
         public readonly GeniusServer.Server Server;
 
@@ -22,6 +29,7 @@ namespace GeniusExcel.Tests
             EditCatalog(catalog =>
             {
                 catalog.SetAttributeValue("namespace", Namespace);
+                catalog.Elements("service").First().SetAttributeValue("name", Finance);
                 if (edit != null) edit(catalog);
             }, "catalog.xml");
             Server = GeniusServer.Server.Start(FreePort(), CatalogFile);
