@@ -129,11 +129,6 @@ namespace Microsoft.Office.Interop.Excel
             get { return Index is int ? sheets[(int)Index - 1] : sheets.Find(s => s.Name == Convert.ToString(Index)); }
         }
 
-        public int Count
-        {
-            get { return sheets.Count; }
-        }
-
         internal Worksheet Add(Worksheet sheet)
         {
             sheets.Add(sheet);

@@ -150,11 +150,6 @@ namespace Microsoft.Office.Interop.Excel
     {
         private readonly List<Parameter> parameters = new List<Parameter>();
 
-        public int Count
-        {
-            get { return parameters.Count; }
-        }
-
         /// <summary>
         /// A parameter by its 1-based position, or by its name.
         /// </summary>
