@@ -1,6 +1,7 @@
 using System;
 using Dortedex.Genius.GeniusExcel;
 using GeniusExcel.Code;
+using GeniusExcel.Core.Cache;
 using GeniusExcel.Forms;
 using Excel = Microsoft.Office.Interop.Excel;
 
@@ -22,10 +23,12 @@ namespace GeniusExcel
         public Excel.Application Application { get; private set; }
 
         /// <summary>
-        /// Starts the local query server that answers the Genius query tables.
+        /// Brings in the servers' cache invalidations, then starts the local query server that
+        /// answers the Genius query tables.
         /// </summary>
         public void Startup()
         {
+            new CacheUpdater().UpdateCache();
             queryServer = new QueryServer();
             queryServer.Start();
         }

@@ -1,12 +1,13 @@
-// Stand-in for Excel as the add-in's host program: makes the Application stand-in, starts the
-// add-in through ThisAddIn, registers the generated function definitions (.dna) as Excel
-// registers the add-in's .xll, passes the user's commands on, and shuts the add-in down.
+// Stand-in for Excel as the add-in's host program: makes the Application stand-in, registers the
+// function definitions (.dna) as Excel opens the add-in's .xll at its start, starts the add-in
+// through ThisAddIn, passes the user's commands on, and shuts the add-in down.
 //   ExcelHost [server URL USER PASSWORD] [=FORMULA ...] [query SERVICE OPERATION CELL] [edit CELL]
 // "server" adds a Genius server and brings in its metadata (the add-in's server settings do that
 // in Excel); a formula is evaluated and its value printed; "query" opens the query dialog for a
 // new query of the operation at the cell of Sheet1, "edit" the dialog of the query at the cell,
 // and the cells of Sheet1 are printed when the dialog closes.
 using System;
+using System.IO;
 using Dortedex.Genius.GeniusExcel;
 using GeniusExcel;
 using Microsoft.Office.Interop.Excel;
@@ -19,9 +20,9 @@ namespace ExcelHost
         public static int Main(string[] args)
         {
             Application application = new Application();
+            RegisterFunctions(application);
             ThisAddIn addIn = new ThisAddIn(application);
             addIn.Startup();
-            bool registered = false;
             try
             {
                 for (int i = 0; i < args.Length; i++)
@@ -29,15 +30,11 @@ namespace ExcelHost
                     if (args[i] == "server")
                     {
                         AddServer(args[i + 1], args[i + 2], args[i + 3]);
+                        RegisterFunctions(application);
                         i += 3;
                     }
                     else if (args[i].StartsWith("="))
                     {
-                        if (!registered)
-                        {
-                            application.RegisterXLL(global::GeniusExcel.Core.ExcelUtils.Is64BitExcel ? Files.ExcelDna_Target_64 : Files.ExcelDna_Target);
-                            registered = true;
-                        }
                         Console.WriteLine(args[i] + " -> " + application.Evaluate(args[i]));
                     }
                     else if (args[i] == "query")
@@ -69,6 +66,20 @@ namespace ExcelHost
                 addIn.Shutdown();
             }
             return 0;
+        }
+
+        /// <summary>
+        /// Loads the .dna beside the add-in's .xll. The installed add-in always has one, so a
+        /// profile without one gets the definitions of its servers (none yet) written first.
+        /// </summary>
+        private static void RegisterFunctions(Application application)
+        {
+            string dna = global::GeniusExcel.Core.ExcelUtils.Is64BitExcel ? Files.ExcelDna_Target_64 : Files.ExcelDna_Target;
+            if (!File.Exists(dna))
+            {
+                MetaDataManager.UpdateDna();
+            }
+            application.RegisterXLL(dna);
         }
 
         private static void Select(Application application, string cell)

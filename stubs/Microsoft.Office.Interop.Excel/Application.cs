@@ -42,11 +42,12 @@ namespace Microsoft.Office.Interop.Excel
         }
 
         /// <summary>
-        /// Loads an add-in's function definitions: here, a .dna file.
+        /// Loads an add-in's function definitions: here, a .dna file. The latest load answers
+        /// first, as Excel reloads an add-in that is registered again.
         /// </summary>
         public bool RegisterXLL(string Filename)
         {
-            libraries.Add(DnaLibrary.Load(Filename));
+            libraries.Insert(0, DnaLibrary.Load(Filename));
             return true;
         }
 

@@ -5,9 +5,12 @@ using System.Linq;
 using System.Xml.Linq;
 using Dortedex.Genius.GeniusExcel;
 using Dortedex.Genius.GeniusExcel.DataAccess;
+using ExcelDna.Integration;
 using GeniusExcel.Core;
 using GeniusExcel.Core.Cache;
+using GeniusExcel.Functions;
 using Xunit;
+using Excel = Microsoft.Office.Interop.Excel;
 
 namespace GeniusExcel.Tests
 {
@@ -93,24 +96,44 @@ namespace GeniusExcel.Tests
     public class CacheInvalidationTests
     {
         [Fact]
-        public void NewerInvalidationsAreTakenAndSaved()
+        public void NewerInvalidationsAreTakenAtStartAndSaved()
         {
             using (StandInServer stand = new StandInServer())
             {
-                Server server = MetadataUpdateTests.SaveAndUpdate(stand);
+                Server server;
+                FunctionTests.Start(stand, out server);
                 Operation divide = server.GetOperation(stand.Finance, "Divide");
-                divide.LastInvalidated = new DateTime(2019, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
-                List<Operation> updated = new CacheUpdater().UpdateCache();
-                Assert.Equal(new[] { divide }, updated);
-                Assert.Equal(new DateTime(2020, 1, 1, 0, 0, 0, DateTimeKind.Utc), divide.LastInvalidated);
+                // A result kept on disk by an earlier session, which the server invalidates later.
+                FunctionCache earlier = new FunctionCache();
+                earlier.Insert(divide, new object[] { 2.0, 3.0 }, 0.5);
+                earlier.ShutDown();
+                DateTime invalidated = DateTime.UtcNow.AddSeconds(2);
+                invalidated = new DateTime(invalidated.Ticks - invalidated.Ticks % TimeSpan.TicksPerSecond, DateTimeKind.Utc);
+                stand.EditCatalog(c => c.Add(new XElement("invalidation", new XAttribute("webMethodId", "101"), new XAttribute("date", invalidated.ToString("yyyy-MM-ddTHH:mm:ssZ")))));
+                FunctionTests.SetCompute(stand, "101", "none");
+
+                Excel.Application excel = new Excel.Application();
+                ThisAddIn addIn = new ThisAddIn(excel);
+                addIn.Startup();
+                try
+                {
+                    excel.RegisterXLL(MetadataUpdateTests.DnaFile);
+                    // The file is dropped, so the server is asked, and it now answers nothing.
+                    Assert.Equal(ExcelError.ExcelErrorNull, excel.Evaluate("=Divide(2,3)"));
+                }
+                finally
+                {
+                    addIn.Shutdown();
+                }
+                Assert.Equal(invalidated, divide.LastInvalidated);
                 Server stored = GeniusDataDALC.GetServers().Single(s => s.Namespace == stand.Namespace);
-                Assert.Equal(new DateTime(2020, 1, 1), stored.GetOperation(stand.Finance, "Divide").LastInvalidated.Value.ToUniversalTime());
+                Assert.Equal(invalidated, stored.GetOperation(stand.Finance, "Divide").LastInvalidated.Value.ToUniversalTime());
 
                 // Nothing newer than what the operations know.
                 Assert.Empty(new CacheUpdater().UpdateCache(server));
 
-                stand.EditCatalog(c => c.Add(new XElement("invalidation", new XAttribute("webMethodId", "102"), new XAttribute("date", "2021-05-01T00:00:00Z"))));
+                stand.EditCatalog(c => c.Add(new XElement("invalidation", new XAttribute("webMethodId", "102"), new XAttribute("date", invalidated.AddMinutes(1).ToString("yyyy-MM-ddTHH:mm:ssZ")))));
                 server.SupportsCache = false;
                 Assert.Empty(new CacheUpdater().UpdateCache());
                 server.SupportsCache = true;
