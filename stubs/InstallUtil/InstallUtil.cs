@@ -1,7 +1,7 @@
 // Stand-in for the installutil host (Mono's installutil.exe hands installers no Context, so their
 // parameters never reach them). It does the host's part and no more: loads the assembly, and runs
 // Install, Uninstall or Rollback on each of its [RunInstaller(true)] installers with a Context
-// holding the /name=value parameters.
+// holding the /name=value parameters as given.
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -19,8 +19,14 @@ namespace InstallUtil
         public static int Main(string[] args)
         {
             string action = args.Contains("/u") ? "uninstall" : args.Contains("/rollback") ? "rollback" : "install";
-            // Mono's InstallContext keeps a leading '/' in the parameter names, so it is taken off here.
-            string[] parameters = args.Where(a => a.StartsWith("/") && a.Contains("=")).Select(a => a.Substring(1)).ToArray();
+            // Mono's InstallContext(logFile, args) turns values such as "1" into "true", so the
+            // parameters are put in unchanged, named without the leading '/'.
+            InstallContext context = new InstallContext();
+            foreach (string parameter in args.Where(a => a.StartsWith("/") && a.Contains("=")))
+            {
+                int equals = parameter.IndexOf('=');
+                context.Parameters[parameter.Substring(1, equals - 1)] = parameter.Substring(equals + 1);
+            }
             Assembly assembly = Assembly.LoadFrom(args.Last());
 
             foreach (Type type in assembly.GetTypes().Where(t => typeof(Installer).IsAssignableFrom(t)))
@@ -32,7 +38,7 @@ namespace InstallUtil
                 }
 
                 Installer installer = (Installer)Activator.CreateInstance(type);
-                installer.Context = new InstallContext(null, parameters);
+                installer.Context = context;
                 IDictionary state = new Hashtable();
                 if (action == "install")
                 {

@@ -18,15 +18,19 @@ namespace GeniusExcel.Tests
             Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + eventLogs);
             string sid = "S-1-5-21-" + Guid.NewGuid().ToString("N");
             string userName = "user" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string otherSid = "S-1-5-21-" + Guid.NewGuid().ToString("N");
             RegistryKey users = RegistryKey.OpenBaseKey(RegistryHive.Users, RegistryView.Default);
             try
             {
-                using (RegistryKey volatileKey = users.CreateSubKey(sid + @"\Volatile Environment"))
+                foreach (string user in new[] { sid, otherSid })
                 {
-                    volatileKey.SetValue("USERNAME", userName.ToUpper());
-                    volatileKey.SetValue("APPDATA", "/home/" + userName + "/AppData");
+                    using (RegistryKey volatileKey = users.CreateSubKey(user + @"\Volatile Environment"))
+                    {
+                        volatileKey.SetValue("USERNAME", user == sid ? userName.ToUpper() : "other");
+                        volatileKey.SetValue("APPDATA", "/home/" + userName + "/AppData");
+                    }
+                    users.CreateSubKey(user + @"\" + Constants.EXCELOPTIONS_2016).Close();
                 }
-                users.CreateSubKey(sid + @"\" + Constants.EXCELOPTIONS_2016).Close();
                 users.CreateSubKey(sid + @"\Other").SetValue("USERNAME", userName);
 
                 RegisterXllAddinInstaller installer = new RegisterXllAddinInstaller();
@@ -40,16 +44,29 @@ namespace GeniusExcel.Tests
                 Assert.Equal(2, opens.Length);
                 Assert.Contains(appData + "GeniusFunctions.xll\"", opens);
                 Assert.Contains(appData + "GeniusFunctions.IntelliSense.xll\"", opens);
+                Assert.Empty(users.OpenSubKey(otherSid + @"\" + Constants.EXCELOPTIONS_2016).GetValueNames());
 
                 options.Close();
                 installer.Uninstall(null);
                 options = users.OpenSubKey(sid + @"\" + Constants.EXCELOPTIONS_2016);
                 Assert.DoesNotContain(options.GetValueNames(), n => n.ToUpper().StartsWith("OPEN"));
                 Assert.True(Directory.Exists(eventLogs));
+
+                // For all users, through the installutil host, as the setup runs it.
+                string assembly = typeof(RegisterXllAddinInstaller).Assembly.Location;
+                InstallUtil.Program.Main(new[] { "/allusers=1", assembly });
+                foreach (string user in new[] { sid, otherSid })
+                {
+                    Assert.Equal(2, users.OpenSubKey(user + @"\" + Constants.EXCELOPTIONS_2016).GetValueNames().Count(n => n.ToUpper().StartsWith("OPEN")));
+                }
+                InstallUtil.Program.Main(new[] { "/u", "/allusers=1", assembly });
+                Assert.Empty(users.OpenSubKey(sid + @"\" + Constants.EXCELOPTIONS_2016).GetValueNames());
+                Assert.Empty(users.OpenSubKey(otherSid + @"\" + Constants.EXCELOPTIONS_2016).GetValueNames());
             }
             finally
             {
                 users.DeleteSubKeyTree(sid, false);
+                users.DeleteSubKeyTree(otherSid, false);
             }
         }
     }
