@@ -31,15 +31,18 @@ namespace GeniusExcel.Tests
         [Fact]
         public void GeneratedDnaOffersOneFunctionPerFunctionOperation()
         {
+            // A second Divide, and a name that is the same identifier as its renamed function.
             using (StandInServer stand = new StandInServer(c => c.Elements("service").Last().Add(
                 new XElement("operation", new XAttribute("id", "203"), new XAttribute("name", "Divide"), new XAttribute("type", "System.Double"),
+                    new XAttribute("useCache", "false"), new XAttribute("cacheDuration", "0"), new XAttribute("compute", "divide")),
+                new XElement("operation", new XAttribute("id", "204"), new XAttribute("name", "Divide Text"), new XAttribute("type", "System.Double"),
                     new XAttribute("useCache", "false"), new XAttribute("cacheDuration", "0"), new XAttribute("compute", "divide")))))
             {
                 Server server;
                 DnaLibrary library = Start(stand, out server);
 
                 Assert.Equal(
-                    new[] { "ChangeCacheDuration", "ClearGeniusFunctions", "Divide", "Divide_Text", "Greeting", "IsoDate", "SaveGeniusLogs", "SetHideErrors", "SetLogOperationCalls", "ShutDownFunctions" },
+                    new[] { "ChangeCacheDuration", "ClearGeniusFunctions", "Divide", "Divide_Text", "Divide_Text_Text", "Greeting", "IsoDate", "SaveGeniusLogs", "SetHideErrors", "SetLogOperationCalls", "ShutDownFunctions" },
                     library.FunctionNames.OrderBy(n => n, StringComparer.Ordinal));
                 Assert.Equal("Hello, Ann!", library.Call("Greeting", "Ann"));
             }
@@ -63,6 +66,7 @@ namespace GeniusExcel.Tests
 
                 // An Excel date serial reaches the server as that date.
                 Assert.Equal("2023-03-15", library.Call("IsoDate", 45000.0));
+                Assert.Equal(ExcelError.ExcelErrorValue, library.Call("IsoDate", "not a date"));
 
                 Assert.Equal(ExcelError.ExcelErrorValue, library.Call("Divide", 1.0, 0.0));
                 library.Call("SetHideErrors", "True");

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Xml.Linq;
 using Dortedex.Genius.GeniusExcel;
 using Dortedex.Genius.GeniusExcel.DataAccess;
 using Dortedex.Genius.GeniusExcel.Helpers;
@@ -24,6 +25,19 @@ namespace GeniusExcel.Tests
             Assert.Equal("FirstCall", calls.Rows[1]["Operation"]);
             Assert.Equal("1; a", calls.Rows[1]["Parameters"]);
             Assert.Equal("3.5", calls.Rows[1]["Result"]);
+
+            // A call not yet saved is listed too.
+            OperationLogger.LogOperationCall("NotYetSaved", null, 1, 0, false);
+            Assert.Equal("NotYetSaved", OperationLogger.GetOperationCalls().Tables[0].Rows[0]["Operation"]);
+
+            // A second Excel saves its shorter list over the day's file, which then holds that list alone.
+            OperationLogger.ClearLogs(true);
+            OperationLoggerImplementation other = new OperationLoggerImplementation();
+            other.LogOperationCall("OtherExcel", null, 1, 0, false);
+            OperationLogger.SaveLogs();
+            other.Dispose();
+            string file = Path.Combine(Folders.ApplicationData_GeniusExcel + "Logs", "OperationCalls_" + DateTime.Now.ToString("yyyyMMdd") + ".log");
+            Assert.Equal("OtherExcel", XDocument.Load(file).Root.Elements().Single().Element("o").Value);
         }
 
         [Fact]

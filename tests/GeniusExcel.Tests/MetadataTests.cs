@@ -65,6 +65,7 @@ namespace GeniusExcel.Tests
 
                 Server stored = GeniusDataDALC.GetServers().Single(s => s.Namespace == stand.Namespace);
                 Assert.Equal(7200, stored.GetOperation(stand.Finance, "Divide").CacheDuration);
+                Assert.Contains(stored.GetOperation(stand.Finance, "Prices").Columns[0], new HashSet<Column>(prices.Columns.Values));
                 Assert.Contains("Divide(", File.ReadAllText(DnaFile));
 
                 UpdateManager again = new UpdateManager(server);

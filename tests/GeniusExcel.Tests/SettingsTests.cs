@@ -1,3 +1,4 @@
+using System.IO;
 using System.Net;
 using Dortedex.Genius.GeniusExcel;
 using GeniusExcel.Core.BusinessObjects;
@@ -38,6 +39,25 @@ namespace GeniusExcel.Tests
             {
                 Settings.UseCustomProxy = false;
                 Settings.Save();
+            }
+        }
+
+        [Fact]
+        public void AnUnreadableSettingsFileAtTheStartLeavesTheDefaults()
+        {
+            string saved = File.Exists(Files.SettingsFile) ? File.ReadAllText(Files.SettingsFile) : null;
+            try
+            {
+                File.WriteAllText(Files.SettingsFile, "not settings");
+                // What the first use of Settings in a new Excel does.
+                typeof(Settings).TypeInitializer.Invoke(null, null);
+                Assert.True(Settings.UseMultithreadedFunctions);
+                Assert.False(Settings.UseCustomProxy);
+            }
+            finally
+            {
+                if (saved == null) File.Delete(Files.SettingsFile); else File.WriteAllText(Files.SettingsFile, saved);
+                Settings.Load();
             }
         }
     }

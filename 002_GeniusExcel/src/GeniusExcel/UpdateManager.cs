@@ -184,9 +184,7 @@ namespace GeniusExcel
             {
                 updateFailed = true;
                 this.AddToReport(ex.ToString());
-                // This passes the width of this server's share, not its absolute end position on
-                // the bar.
-                this.UpdateProgress("There was an error updating.", (int)progresToComplete);
+                this.UpdateProgress("There was an error updating.", (int)endPercent);
             }
 
             this.AddToReport("Updating server:" + server.Name + " took " + watch.Elapsed.TotalSeconds.ToString() +

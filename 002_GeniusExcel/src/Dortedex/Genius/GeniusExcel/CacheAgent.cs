@@ -104,9 +104,8 @@ namespace Dortedex.Genius.GeniusExcel
         {
             StringBuilder cacheKey = new StringBuilder();
             cacheKey.Append(String.Format("<CacheKey wid=\"{0}\" pid=\"{1}\" />", operationID, GenerateKeyFromParameters(parameters)));
-            // Only the hash code of the XML-like key string is used as the key. Equal id and
-            // parameters always give the same key within one process.
-            return cacheKey.ToString().GetHashCode().ToString();
+            // The XML-like key string itself is the key, so two different calls never share one.
+            return cacheKey.ToString();
         }
 
         private static string GenerateKeyFromParameters(params object[] parameters)
@@ -119,14 +118,14 @@ namespace Dortedex.Genius.GeniusExcel
             else
                 foreach (object parameter in parameters)
                 {
-                    // Each parameter adds its index and its hash code, so the order of parameters
-                    // changes the key, and values that hash alike give the same key.
-                    if (parameter != null) cacheKey.Append("P" + i + "=" + parameter.GetHashCode().ToString() + " ");
+                    // Each parameter adds its index and its text, so the order of parameters
+                    // changes the key, and equal values give the same key.
+                    if (parameter != null) cacheKey.Append("P" + i + "=" + parameter.ToString() + " ");
                     else cacheKey.Append("P" + i + "=null" + " ");
                     i++;
                 }
 
-            return cacheKey.ToString().GetHashCode().ToString();
+            return cacheKey.ToString();
         }
     }
 }

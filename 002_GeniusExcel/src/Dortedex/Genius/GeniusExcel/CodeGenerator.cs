@@ -64,7 +64,7 @@ namespace Dortedex.Genius.GeniusExcel
 							if (operation.OperationType == OperationType.Function && 
 							    operation.DataType.ToLower().IndexOf("void") == -1)
 							{
-								string operationName = operation.Name;
+								string operationName = ReplaceSpacesWithUnderline(operation.Name);
 								
 								// Names are compared lower-case because Excel function names
 								// ignore case. A clash adds the service name, then the server name
@@ -73,7 +73,7 @@ namespace Dortedex.Genius.GeniusExcel
 								// "GetRate_Fx", then "GetRate_Fx_ServerA".
 								if(nameTokes.Contains(operationName.ToLower())) 
 								{
-									operationName = operationName + "_" + service.Name;
+									operationName = ReplaceSpacesWithUnderline(operationName + "_" + service.Name);
 								}
 								
 								if(nameTokes.Contains(operationName.ToLower())) 
@@ -323,8 +323,6 @@ namespace Dortedex.Genius.GeniusExcel
 		{
 			StringBuilder codeB = new StringBuilder();
 			
-			// Sanitised after the clash check, so two names that differ only in punctuation can
-			// still produce the same function name.
 			operationName = ReplaceSpacesWithUnderline(operationName);
 			
             string helpTopic = "GeniusHelp.chm!100";
@@ -391,9 +389,8 @@ namespace Dortedex.Genius.GeniusExcel
 						
 						codeB.AppendFormat("\telse if({0}.GetType() == typeof(string)){1}", gname, Environment.NewLine);
 						codeB.AppendLine("\t{");
-						// A string that fails to parse leaves the variable at DateTime.MinValue,
-						// not an error.
-						codeB.AppendFormat("\t\tDateTime.TryParse({1}.ToString(), out dt{1}{2});{0}", Environment.NewLine, gname, cnt);
+						// A string that fails to parse throws, and the generated catch gives #VALUE!.
+						codeB.AppendFormat("\t\tdt{1}{2} = DateTime.Parse({1}.ToString());{0}", Environment.NewLine, gname, cnt);
 						codeB.AppendLine("\t}");
 			
 						codeB.AppendLine("\telse");

@@ -70,7 +70,8 @@ namespace Dortedex.Genius.GeniusExcel
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // From the fields that Equals compares, so equal columns hash alike.
+            return (Name == null ? 0 : Name.GetHashCode()) ^ (DataType == null ? 0 : DataType.GetHashCode()) ^ Ordinal;
         }
         #endregion
     }

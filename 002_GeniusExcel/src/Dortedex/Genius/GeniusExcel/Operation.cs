@@ -197,7 +197,8 @@ namespace Dortedex.Genius.GeniusExcel
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // From fields that Equals compares, so equal operations hash alike.
+            return (ID == null ? 0 : ID.GetHashCode()) ^ (Name == null ? 0 : Name.GetHashCode());
         }
 
         public override bool Equals(object obj)

@@ -162,7 +162,8 @@ namespace Dortedex.Genius.GeniusExcel
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // From fields that Equals compares, so equal services hash alike.
+            return (ID == null ? 0 : ID.GetHashCode()) ^ (Name == null ? 0 : Name.GetHashCode());
         }
 
         public override bool Equals(object obj)
@@ -300,7 +301,8 @@ namespace Dortedex.Genius.GeniusExcel
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            // From fields that Equals compares, so equal parameters hash alike.
+            return (Name == null ? 0 : Name.GetHashCode()) ^ (DataType == null ? 0 : DataType.GetHashCode()) ^ Ordinal;
         }
     }
 }

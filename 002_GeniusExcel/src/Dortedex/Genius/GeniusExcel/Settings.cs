@@ -168,6 +168,13 @@ namespace Dortedex.Genius.GeniusExcel
             catch (Exception ex)
             {
                 Logger.LogException(ex);
+                // A file that cannot be read at the start leaves the defaults, as a missing one
+                // does.
+                if (useroptions == null)
+                {
+                    useroptions = new UserOptions();
+                    useroptions.UseMultithreadedFunctions = true;
+                }
             }
         }
 

@@ -66,15 +66,22 @@ namespace GeniusExcel.Core.BusinessObjects
             // Errors are swallowed, leaving an empty string; with several rows, the last one wins.
             ManagementObjectSearcher searcher = new ManagementObjectSearcher(@"SELECT Caption, Version FROM Win32_OperatingSystem");
 
+            ManagementObjectCollection results = null;
             try
             {
-                foreach (ManagementObject os in searcher.Get())
+                results = searcher.Get();
+                foreach (ManagementObject os in results)
                 {
                     string ver = os["Version"].ToString();
                     osVersion = os["Caption"].ToString() + " " + ver;
                 }
             }
             catch { }
+            finally
+            {
+                if (results != null) results.Dispose();
+                searcher.Dispose();
+            }
 
             return osVersion;
 

@@ -45,7 +45,7 @@ namespace Dortedex.Genius.GeniusExcel.DataAccess
 
                 entries.Add(new LogEntry(category.ToString(), message));
 
-                using (FileStream stream = File.Open(logFile, FileMode.OpenOrCreate))
+                using (FileStream stream = File.Open(logFile, FileMode.Create))
                 {
                     XmlSerializer objectSerializer = new XmlSerializer(typeof(List<LogEntry>));
                     objectSerializer.Serialize(stream, entries);

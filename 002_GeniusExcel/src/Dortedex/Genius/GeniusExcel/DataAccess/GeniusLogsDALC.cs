@@ -15,13 +15,13 @@ namespace Dortedex.Genius.GeniusExcel.DataAccess
 
         /// <summary>
         /// This never throws to the caller. Logging failures are discarded so they cannot interrupt
-        /// the work being logged.
+        /// the work being logged. One write at a time, as each rewrites the whole file.
         /// </summary>
         public static void WriteLine(EventLogEntryType category, string details)
         {
             try
             {
-                logger.LogOperationCall(category, details);
+                lock (logger) logger.LogOperationCall(category, details);
             }
             catch (Exception)
             {

@@ -204,21 +204,23 @@ namespace Dortedex.Genius.GeniusExcel.Helpers
             opCalls.Tables[0].Columns.Add("Result", typeof(string));
             opCalls.Tables[0].Columns.Add("Cached", typeof(bool));
 
-            if (this.GetLog())
+            // The day's file is read only until it has been loaded once (as LogOperationCall
+            // does), so calls held in memory and not yet saved are listed too.
+            if (!this.haveLoaded)
+                this.GetLog();
+
+            for (int i = operationCalls.Count - 1; i >= 0; i--)
             {
-                for (int i = operationCalls.Count - 1; i >= 0; i--)
+                OperationCall cur = operationCalls[i];
+                opCalls.Tables[0].Rows.Add(new object[] 
                 {
-                    OperationCall cur = operationCalls[i];
-                    opCalls.Tables[0].Rows.Add(new object[] 
-                    {
-                        cur.CallTime.ToString("HH:mm:ss.fff"),
-                        cur.Duration,
-                        cur.Operation,
-                        cur.InputParameters,
-                        cur.Result.ToString(),
-                        cur.Cached
-                    });
-                }
+                    cur.CallTime.ToString("HH:mm:ss.fff"),
+                    cur.Duration,
+                    cur.Operation,
+                    cur.InputParameters,
+                    cur.Result.ToString(),
+                    cur.Cached
+                });
             }
 
             return opCalls;
@@ -238,7 +240,7 @@ namespace Dortedex.Genius.GeniusExcel.Helpers
 
                 // verify that the directory exists
                 VerifyDirectory();
-                fs = File.Open(string.Format(logFile, DateTime.Now.ToString("yyyyMMdd")), FileMode.OpenOrCreate);
+                fs = File.Open(string.Format(logFile, DateTime.Now.ToString("yyyyMMdd")), FileMode.Create);
                 using (fs)
                 {
                     System.Xml.Serialization.XmlSerializer xmlSer = new System.Xml.Serialization.XmlSerializer(operationCalls.GetType());
