@@ -58,6 +58,17 @@ namespace GeniusExcel.Functions
         private static Dictionary<string, ServerObject> servers;
 
         /// <summary>
+        /// Raised when the settings change; a thread whose server objects are older makes new ones
+        /// </summary>
+        private static int serversGeneration;
+
+        /// <summary>
+        /// The generation of this thread's server objects
+        /// </summary>
+        [ThreadStatic]
+        private static int threadServersGeneration;
+
+        /// <summary>
         /// Ctor, also adds a File system watcher, to check when the settings are changed
         /// </summary>
         static Executor()
@@ -94,11 +105,11 @@ namespace GeniusExcel.Functions
             // The Changed event can fire while the file is still being written, so a short wait
             // comes before reading it.
             Thread.Sleep(100);
-            // The order matters: settings first, then proxies from those settings, then clearing
-            // servers so new ServerObjects are built from the new values.
+            // The order matters: settings first, then proxies from those settings, then retiring
+            // every thread's servers so new ServerObjects are built from the new values.
             Settings.Load();
             MetaDataManager.SetProxies();
-            Servers.Clear();
+            Interlocked.Increment(ref serversGeneration);
 
         }
         /// <summary>
@@ -109,10 +120,12 @@ namespace GeniusExcel.Functions
             get
             {
                 // The field is ThreadStatic, so each thread sees its own dictionary and must
-                // create it lazily here; a field initializer would run on only one thread.
-                if (servers == null)
+                // create it lazily here, and anew after a settings change; a field initializer
+                // would run on only one thread.
+                if (servers == null || threadServersGeneration != serversGeneration)
                 {
                     servers = new Dictionary<string, ServerObject>();
+                    threadServersGeneration = serversGeneration;
                 }
                 return servers;
             }
@@ -311,6 +324,8 @@ namespace GeniusExcel.Functions
             }
             catch (Exception)
             {
+                // The macro answers #VALUE!, so the caller sees that nothing changed.
+                throw;
             }
         }
 

@@ -83,6 +83,7 @@ namespace GeniusExcel.Functions
                 {
                     StreamReader sr = new StreamReader(ex.Response.GetResponseStream());
                     string errMessage = sr.ReadToEnd().ToLower();
+                    ex.Response.Close();
                     Logger.LogTrace(errMessage);
                     // The body is lowercased first, so this match ignores case; an invalid session
                     // is reported separately so ServerObject can renew it and retry.

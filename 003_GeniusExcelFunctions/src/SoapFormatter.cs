@@ -193,7 +193,8 @@ namespace GeniusExcel.Functions
             // The type runs up to the quote before '>': for `xsd:int">42`, typeTagEnd is 8, the
             // type is "xsd:int" and the result is "42".
             string type = full.Substring(0, typeTagEnd - 1); 
-			string result = full.Substring(typeTagEnd +1);
+			// The text comes entity-escaped, e.g. "a&amp;b" stands for "a&b".
+			string result = System.Net.WebUtility.HtmlDecode(full.Substring(typeTagEnd +1));
 			object o;
 
 			try

@@ -1,10 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using System.Xml.Linq;
 using Dortedex.Genius.GeniusExcel;
 using Dortedex.Genius.GeniusExcel.Helpers;
 using ExcelDna.Integration;
+using GeniusExcel.Functions;
 using Xunit;
 
 namespace GeniusExcel.Tests
@@ -67,6 +70,7 @@ namespace GeniusExcel.Tests
                 // An Excel date serial reaches the server as that date.
                 Assert.Equal("2023-03-15", library.Call("IsoDate", 45000.0));
                 Assert.Equal(ExcelError.ExcelErrorValue, library.Call("IsoDate", "not a date"));
+                Assert.Equal("Hello, A & B <c>!", library.Call("Greeting", "A & B <c>"));
 
                 Assert.Equal(ExcelError.ExcelErrorValue, library.Call("Divide", 1.0, 0.0));
                 library.Call("SetHideErrors", "True");
@@ -84,6 +88,29 @@ namespace GeniusExcel.Tests
 
                 server.Services["Text"].Operations.Remove("Greeting");
                 Assert.Equal(ExcelError.ExcelErrorName, library.Call("Greeting", "Ann"));
+            }
+        }
+
+        [Fact]
+        public void ASettingsChangeRenewsTheServersOfTheCalculationThread()
+        {
+            using (StandInServer stand = new StandInServer())
+            using (StandInServer moved = new StandInServer())
+            {
+                Server server;
+                DnaLibrary library = Start(stand, out server);
+                Assert.Equal(2m, library.Call("Divide", 4.0, 2.0));
+
+                // The server moves, the old address answers nothing, and the settings file changes:
+                // its watcher runs on a thread of its own (raised here, as Mono's watcher does not
+                // follow the folder's backslash path).
+                server.Url1 = moved.Url;
+                SetCompute(stand, "101", "none");
+                MethodInfo changed = typeof(Executor).GetMethod("watcher_Changed", BindingFlags.NonPublic | BindingFlags.Static);
+                Thread watcher = new Thread(() => changed.Invoke(null, new object[] { null, null }));
+                watcher.Start();
+                watcher.Join();
+                Assert.Equal(3m, library.Call("Divide", 6.0, 2.0));
             }
         }
 
