@@ -49,6 +49,7 @@ namespace GeniusExcel.Core.BusinessObjects
             currentUrl = url;
             this.authenticationService = AuthenticationManager.GetAuthenticationService(url, this.username, this.password, this.useWindowsAuthentication);
             metaDataUrl = url.ToLower().Replace("excelservice.asmx", "metadata.asmx");
+            this.metaData = null;
         }
         #endregion
         
@@ -56,8 +57,8 @@ namespace GeniusExcel.Core.BusinessObjects
 
         private MetaDataASMX.MetaData metaData;
         /// <summary>
-        /// The proxy is created on first access and then reused, so its Url is fixed by whichever
-        /// metaDataUrl was current at that moment.
+        /// The proxy is created on first access and then reused until SetPaths changes the server,
+        /// so its Url is the current metaDataUrl.
         /// </summary>
         private MetaDataASMX.MetaData MetaData
         {

@@ -48,6 +48,14 @@ namespace GeniusExcel.Tests
 
                     WebException missing = Assert.Throws<WebException>(() => client.DownloadString(url.Replace("op=Prices", "op=Nothing")));
                     Assert.Equal(HttpStatusCode.NotFound, ((HttpWebResponse)missing.Response).StatusCode);
+
+                    // Url1 stops answering: the query fails over to Url2.
+                    using (StandInServer alternate = new StandInServer(c => c.Elements("service").First().SetAttributeValue("name", stand.Finance)))
+                    {
+                        server.Url2 = alternate.Url;
+                        stand.Dispose();
+                        Assert.Equal(expected, Rows(client.DownloadString(url.Replace("p0=EUR", "p0=eur"))));
+                    }
                 }
                 finally
                 {
