@@ -37,8 +37,8 @@ namespace RegistryAction
         {
             try
             {
-                // Failures are written to the event log and never rethrown, so the setup reports
-                // success even when registration fails.
+                // Failures are written to the event log and rethrown, so the setup fails and rolls
+                // back.
                 base.Install(stateSaver);
                 Register();
                 FlushLogs("Install successfull.");
@@ -46,6 +46,7 @@ namespace RegistryAction
             catch (Exception e)
             {
                 LogError("Installing Xll failed " + e.ToString());
+                throw;
             }
         }
 
@@ -87,6 +88,7 @@ namespace RegistryAction
             foreach (RegistryKey user in users)
             {
                 RegisterForUser(user);
+                user.Close();
             }
         }
 
@@ -96,6 +98,7 @@ namespace RegistryAction
             foreach (RegistryKey user in users)
             {
                 UnregisterForUser(user);
+                user.Close();
             }
         }
 
@@ -157,6 +160,7 @@ namespace RegistryAction
         {
             string open = string.Empty;
             object obj = null;
+            string freeOpen = null;
 
             for (int i = 0; i < 100; i++) // Seems odd, but OPEN1 - OPEN99 are valid
             {
@@ -171,8 +175,8 @@ namespace RegistryAction
 
                 obj = excelOptions.GetValue(open);
 
-                // The value is checked before the free-slot test, so running the install again
-                // never adds a duplicate entry.
+                // Every slot is checked for the value before a free one is written, so running the
+                // install again never adds a duplicate entry.
                 if (obj != null && obj.ToString().ToLower() == path.ToLower())
                 {
                     Log("OPEN Key already exists key:" + excelOptions.Name + " name: " + open + " value: " + path);
@@ -181,12 +185,16 @@ namespace RegistryAction
 
                 // Slots are filled from the lowest free number, so a gap left by an earlier
                 // removal is reused. Example: with OPEN and OPEN2 set, the path goes into OPEN1.
-                if (obj == null)
+                if (obj == null && freeOpen == null)
                 {
-                    excelOptions.SetValue(open, path);
-                    Log("Setting Registry key:" + excelOptions.Name + " name: " + open + " value: " + path);
-                    return;
+                    freeOpen = open;
                 }
+            }
+
+            if (freeOpen != null)
+            {
+                excelOptions.SetValue(freeOpen, path);
+                Log("Setting Registry key:" + excelOptions.Name + " name: " + freeOpen + " value: " + path);
             }
         }
 
@@ -345,6 +353,11 @@ namespace RegistryAction
                             }
                         }
                     }
+                    volatileKey.Close();
+                }
+                if (!users.Contains(subKey))
+                {
+                    subKey.Close();
                 }
             }
 

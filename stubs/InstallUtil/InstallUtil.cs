@@ -1,7 +1,7 @@
 // Stand-in for the installutil host (Mono's installutil.exe hands installers no Context, so their
 // parameters never reach them). It does the host's part and no more: loads the assembly, and runs
 // Install, Uninstall or Rollback on each of its [RunInstaller(true)] installers with a Context
-// holding the /name=value parameters as given.
+// holding the /name=value parameters as given; a failed Install is rolled back.
 using System;
 using System.Collections;
 using System.ComponentModel;
@@ -42,7 +42,17 @@ namespace InstallUtil
                 IDictionary state = new Hashtable();
                 if (action == "install")
                 {
-                    installer.Install(state);
+                    try
+                    {
+                        installer.Install(state);
+                    }
+                    catch (Exception ex)
+                    {
+                        // As installutil does: a failed install is rolled back, and the run fails.
+                        Console.WriteLine(type.FullName + ": install failed, rolled back: " + ex.Message);
+                        installer.Rollback(state);
+                        return 1;
+                    }
                 }
                 else if (action == "uninstall")
                 {

@@ -62,6 +62,9 @@ namespace GeniusExcel.Tests
                 InstallUtil.Program.Main(new[] { "/u", "/allusers=1", assembly });
                 Assert.Empty(users.OpenSubKey(sid + @"\" + Constants.EXCELOPTIONS_2016).GetValueNames());
                 Assert.Empty(users.OpenSubKey(otherSid + @"\" + Constants.EXCELOPTIONS_2016).GetValueNames());
+
+                // A blank user fails the setup, which is then rolled back.
+                Assert.Equal(1, InstallUtil.Program.Main(new[] { "/logOnUser= ", assembly }));
             }
             finally
             {
