@@ -32,7 +32,7 @@ namespace GeniusExcel
             }
         }
 
-        public static void SetSetHideErrors(bool hideErrors)
+        public static void SetHideErrors(bool hideErrors)
         {
             MacroHelper.CallMacroNoMessage("SetHideErrors", hideErrors.ToString());
         }

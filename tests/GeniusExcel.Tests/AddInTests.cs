@@ -42,9 +42,9 @@ namespace GeniusExcel.Tests
                 {
                     Excel.Application excel = addIn.Application;
 
-                    VBAAgent.SetSetHideErrors(true);
+                    VBAAgent.SetHideErrors(true);
                     Assert.Equal(string.Empty, excel.Evaluate("=Divide(1,0)"));
-                    VBAAgent.SetSetHideErrors(false);
+                    VBAAgent.SetHideErrors(false);
                     Assert.Equal(ExcelError.ExcelErrorValue, excel.Evaluate("=Divide(1,0)"));
 
                     VBAAgent.SetLogOperationCalls(true);
@@ -93,7 +93,7 @@ namespace GeniusExcel.Tests
             new ThisAddIn(new Excel.Application());
             VBAAgent.SetLogOperationCalls(true);
             Assert.Contains("Error calling SetLogOperationCalls - System.Runtime.InteropServices.COMException", File.ReadAllText(LogFiles.EventLogsFile));
-            Assert.Throws<System.Runtime.InteropServices.COMException>(() => VBAAgent.SetSetHideErrors(true));
+            Assert.Throws<System.Runtime.InteropServices.COMException>(() => VBAAgent.SetHideErrors(true));
 
             string shown = null;
             System.Windows.Forms.Timer closer = new System.Windows.Forms.Timer { Interval = 200 };
