@@ -83,7 +83,7 @@ namespace GeniusExcel.Functions
                 // restarting the add-in.
                 System.IO.FileSystemWatcher watcher = new System.IO.FileSystemWatcher();
                 watcher.Changed += new FileSystemEventHandler(watcher_Changed);
-                watcher.Filter = "GeniusSettings.xml";
+                watcher.Filter = FileNames.SettingsFile;
                 watcher.Path = Folders.ApplicationData_GeniusExcel;
                 watcher.EnableRaisingEvents = true;
             }

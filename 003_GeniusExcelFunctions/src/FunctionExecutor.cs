@@ -3,6 +3,7 @@ using System.Text;
 using System.Net;
 using System.IO;
 using Dortedex.Genius.GeniusExcel;
+using GeniusExcel.Core.BusinessObjects;
 
 namespace GeniusExcel.Functions
 {
@@ -87,7 +88,7 @@ namespace GeniusExcel.Functions
                     Logger.LogTrace(errMessage);
                     // The body is lowercased first, so this match ignores case; an invalid session
                     // is reported separately so ServerObject can renew it and retry.
-                    if (errMessage.IndexOf("the session is invalid") != -1)
+                    if (errMessage.IndexOf(SessionExceptionInformation.INVALID_SESSION_TEXT) != -1)
                     {
                         throw new InvalidSessionException();
                     }

@@ -48,7 +48,7 @@ namespace GeniusExcel.Functions
             {
                 //handle scnearios where no results are returned. null cannot be put into cache.
                 if (result == null)
-                    result = "#NV#";
+                    result = Core.ExcelValues.NULLVALUE;
 
                 CacheItem item = CreateCacheItem(parameters, result);
 

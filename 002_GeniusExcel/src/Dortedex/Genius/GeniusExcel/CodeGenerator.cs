@@ -325,7 +325,7 @@ namespace Dortedex.Genius.GeniusExcel
 			
 			operationName = ReplaceSpacesWithUnderline(operationName);
 			
-            string helpTopic = "GeniusHelp.chm!100";
+            string helpTopic = FileNames.HelpFile;
 
             if (Settings.UseMultithreadedFunctions)
             {

@@ -14,7 +14,7 @@ namespace Dortedex.Genius.GeniusExcel
 		{
 			get
 			{
-				return Folders.ApplicationData_GeniusExcel + "GeniusFunctions.xll";
+				return Folders.ApplicationData_GeniusExcel + FileNames.ExcelDnaXll;
 			}
 		}
 		
@@ -26,7 +26,7 @@ namespace Dortedex.Genius.GeniusExcel
 		{
 			get
 			{
-				return Folders.ApplicationData_GeniusExcel + "GeniusFunctions64.xll";
+				return Folders.ApplicationData_GeniusExcel + FileNames.ExcelDnaXll64;
 			}
 		}
 		
@@ -34,7 +34,7 @@ namespace Dortedex.Genius.GeniusExcel
 		{
 			get
 			{
-				return Folders.ApplicationData_GeniusExcel + "GeniusExcelError.txt";
+				return Folders.ApplicationData_GeniusExcel + FileNames.GeniusExcelError;
 			}
 		}
 		
@@ -42,7 +42,7 @@ namespace Dortedex.Genius.GeniusExcel
 		{
 			get
 			{
-				return Folders.ApplicationData_GeniusExcel + "GeniusExcel.dll.config";
+				return Folders.ApplicationData_GeniusExcel + FileNames.GeniusExcelDllConfig;
 			}
 		}
 		
@@ -50,7 +50,7 @@ namespace Dortedex.Genius.GeniusExcel
 		{
 			get
 			{
-				return Folders.ApplicationData_GeniusExcel + "GeniusData.xml";
+				return Folders.ApplicationData_GeniusExcel + FileNames.GeniusData;
 			}
 		}
 
@@ -58,7 +58,7 @@ namespace Dortedex.Genius.GeniusExcel
 		{
 			get
 			{
-				return Folders.ApplicationData_GeniusExcel + "GeniusFunctions.dna";
+				return Folders.ApplicationData_GeniusExcel + FileNames.ExcelDna;
 			}
 		}
 		
@@ -66,7 +66,7 @@ namespace Dortedex.Genius.GeniusExcel
 		{
 			get
 			{
-				return Folders.ApplicationData_GeniusExcel + "GeniusFunctions64.dna";
+				return Folders.ApplicationData_GeniusExcel + FileNames.ExcelDna64;
 			}
 		}
 		
@@ -74,7 +74,7 @@ namespace Dortedex.Genius.GeniusExcel
 		{
 			get
 			{
-				return Folders.ApplicationData_GeniusExcel + "GeniusSettings.xml";
+				return Folders.ApplicationData_GeniusExcel + FileNames.SettingsFile;
 			}
 		}
 		

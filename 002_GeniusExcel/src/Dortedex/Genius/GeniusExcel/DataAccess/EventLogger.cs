@@ -20,7 +20,7 @@ namespace Dortedex.Genius.GeniusExcel.DataAccess
         {
             // The result is the folder from Folders plus "Logs\", for example
             // ...\Kodi\KodiakExcel\Logs\EventLogs.log.
-            logPath = Folders.ApplicationData_GeniusExcel + "Logs\\";
+            logPath = Folders.LogsFolder;
             logFile = Path.Combine(logPath, "EventLogs.log");
 
             VerifyDirectory();

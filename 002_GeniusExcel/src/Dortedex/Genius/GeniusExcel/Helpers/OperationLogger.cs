@@ -82,7 +82,7 @@ namespace Dortedex.Genius.GeniusExcel.Helpers
         public OperationLoggerImplementation()
         {
             // setup log path and filename
-            logPath = Dortedex.Genius.GeniusExcel.Folders.ApplicationData_GeniusExcel + "Logs\\";
+            logPath = Dortedex.Genius.GeniusExcel.Folders.LogsFolder;
             logFile = Path.Combine(logPath, "OperationCalls_{0}.log");
             VerifyDirectory(); // verify that the directory exists
         }
