@@ -168,9 +168,7 @@ namespace GeniusExcel.Functions
             if (server == null || server.Enabled == false)
                 return null;
 
-            Operation operation = server.GetOperation(serviceName, operationName);
-
-            return operation;
+            return server.GetOperation(serviceName, operationName);
         }
         
         /// <summary>

@@ -97,8 +97,6 @@ namespace GeniusExcel.Forms
 
 		private void Initialize(Operation operation, QueryInfo info, QueryTable table)
 		{
-			string connection = table.Connection.ToString();
-			
 			this.operation = operation;
 			this.table = table;
 
@@ -125,7 +123,7 @@ namespace GeniusExcel.Forms
 
 			foreach (int ordinal in info.ColumnIndexes)
 			{
-				Column column = (operation.Columns[ordinal] as Column);
+				Column column = operation.Columns[ordinal];
 				lstIncluded.Items.Add(column);
 			}
 			
@@ -551,7 +549,6 @@ namespace GeniusExcel.Forms
 				int parameterCounter = 1;
 				foreach (TextBox parameterBox in parameterBoxes)
 				{
-					InputParameter inputParameter = parameterBox.Tag as InputParameter;
 					string text = parameterBox.Text.Trim();
 
 					if (this.queryManager.IsExcelAddress(text))

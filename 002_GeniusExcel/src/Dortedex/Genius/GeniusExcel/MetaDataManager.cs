@@ -34,8 +34,7 @@ namespace Dortedex.Genius.GeniusExcel
             delegate(object sender, System.Security.Cryptography.X509Certificates.X509Certificate certificate,
                         System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
             {
-                bool validationResult = sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
-                return validationResult;
+                return sslPolicyErrors == System.Net.Security.SslPolicyErrors.None;
             };
 
             // Loading runs the first time any static member of this class is used, so touching
@@ -138,8 +137,7 @@ namespace Dortedex.Genius.GeniusExcel
                 {
                     // An unknown namespace raises KeyNotFoundException, which is wrapped in a
                     // message meant for the user.
-                    Server server = servers[serverNamespace];
-                    return server;
+                    return servers[serverNamespace];
                 }
                 catch (Exception ex)
                 {
@@ -152,8 +150,7 @@ namespace Dortedex.Genius.GeniusExcel
         {
             // Unlike GetServer, an unknown name gives null here instead of an exception.
             if (!Servers.ContainsKey(serverName)) return null;
-            Server server = Servers[serverName];
-            return server;
+            return Servers[serverName];
         }
 
         private static Server GetServer(Operation operation)
@@ -217,7 +214,7 @@ namespace Dortedex.Genius.GeniusExcel
                         {
                             // The values must stay in the same order as the columns created in
                             // CreateTable.
-                            dt.Rows.Add((object)operation.Name, (object)operation.OperationType.ToString(), (object)service.Name, (object)server.Namespace, (object)operation.IsCached);
+                            dt.Rows.Add(operation.Name, operation.OperationType.ToString(), service.Name, server.Namespace, operation.IsCached);
                         }
                     }
                 }

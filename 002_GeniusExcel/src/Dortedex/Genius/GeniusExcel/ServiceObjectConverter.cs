@@ -44,8 +44,6 @@ namespace Dortedex.Genius.GeniusExcel
         /// </returns>
         public static Service ToService(string serverID, global::GeniusExcel.Core.ExcelASMX.ExcelWebServices.WebServiceRow webServiceRow)
         {
-            string logMessage = string.Empty;
-
             try
             {
                 Service service = new Service(
@@ -56,8 +54,6 @@ namespace Dortedex.Genius.GeniusExcel
 
                 foreach (global::GeniusExcel.Core.ExcelASMX.ExcelWebServices.WebMethodRow method in webServiceRow.WebMethods())
                 {
-                    logMessage = method.Name;
-
                     // A duplicate method name within one service throws, and the rethrow passes it
                     // to the caller unchanged.
                     service.Operations.Add(method.Name, ToOperation(serverID, webServiceRow.Name, method));

@@ -19,7 +19,7 @@ namespace GeniusExcel.Core.BusinessObjects
             info.OperatingSystem = GetOSVersionAndCaption();
             // Sends the hash of the machine name rather than the name itself; String.GetHashCode
             // is not guaranteed to stay the same across .NET versions or processes.
-            info.MachineName = Environment.MachineName.GetHashCode().ToString(); ;
+            info.MachineName = Environment.MachineName.GetHashCode().ToString();
             
             try
             {
