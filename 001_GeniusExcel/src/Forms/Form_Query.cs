@@ -178,24 +178,24 @@ namespace GeniusExcel.Forms
 			{
 				foreach (InputParameter parameter in operation.InputParameters.Values)
 				{
-					foreach (_Excel.Parameter __Parameter in table.Parameters)
+					foreach (_Excel.Parameter tableParameter in table.Parameters)
 					{
 						// A box is created only for parameters that exist both in the operation
 						// and on the table.
-						if (__Parameter.Name == parameter.Name)
+						if (tableParameter.Name == parameter.Name)
 						{
 							string value = string.Empty;
 
-							if (__Parameter.Type == XlParameterType.xlRange)
+							if (tableParameter.Type == XlParameterType.xlRange)
 							{
-								Range range = __Parameter.SourceRange as _Excel.Range;
+								Range range = tableParameter.SourceRange as _Excel.Range;
 								// The address comes back as "Sheet!$A$1", a form that GetRange
 								// accepts on save.
 								value = range.Worksheet.Name + "!" + range.get_Address(Type.Missing, Type.Missing, _Excel.XlReferenceStyle.xlA1, Type.Missing, Type.Missing);
 							}
-							else if (__Parameter.Type == XlParameterType.xlConstant)
+							else if (tableParameter.Type == XlParameterType.xlConstant)
 							{
-								value = __Parameter.Value.ToString();
+								value = tableParameter.Value.ToString();
 							}
 
 							AddParameter(parameter, value);
@@ -267,17 +267,17 @@ namespace GeniusExcel.Forms
 			textBox.Leave += new EventHandler(textBox_Leave);
 			this.parameterBoxes.Add(textBox);
 
-			Label label1 = new Label();
-			label1.AutoSize = false;
-			label1.Height = 36;
-			label1.Width = 349;
-			label1.Top = 19 + top;
-			label1.Left = 190;
-			label1.Text = parameter.Description;
-			label1.TextAlign = ContentAlignment.MiddleLeft;
+			Label descriptionLabel = new Label();
+			descriptionLabel.AutoSize = false;
+			descriptionLabel.Height = 36;
+			descriptionLabel.Width = 349;
+			descriptionLabel.Top = 19 + top;
+			descriptionLabel.Left = 190;
+			descriptionLabel.Text = parameter.Description;
+			descriptionLabel.TextAlign = ContentAlignment.MiddleLeft;
 
 			this.grpParameters.Controls.Add(label);
-			this.grpParameters.Controls.Add(label1);
+			this.grpParameters.Controls.Add(descriptionLabel);
 			this.grpParameters.Controls.Add(textBox);
 
 			this.numberOfParameters++;
@@ -354,11 +354,11 @@ namespace GeniusExcel.Forms
 		/// </summary>
 		private void SetSize(int parameterCount)
 		{
-			int TAHEIGHT = parameterCount * this.parameterHeight;
+			int addedHeight = parameterCount * this.parameterHeight;
 
-			this.Height += TAHEIGHT;
+			this.Height += addedHeight;
 
-			this.grpParameters.Height = this.grpParameters.Height + TAHEIGHT;
+			this.grpParameters.Height = this.grpParameters.Height + addedHeight;
 		}
 
 		#region Events
