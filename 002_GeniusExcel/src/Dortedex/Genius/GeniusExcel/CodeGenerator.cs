@@ -17,7 +17,7 @@ namespace Dortedex.Genius.GeniusExcel
 	{
 		public static string Generate(Dictionary<string, Server> servers) 
 		{
-			StringCollection nameTokes = new StringCollection();
+			StringCollection functionNames = new StringCollection();
 			
 			StringBuilder builder = new StringBuilder();
 			builder.Append("<DnaLibrary Name=\"Genius Excel Addin\" RuntimeVersion=\"v4.0\">" + Environment.NewLine);
@@ -71,22 +71,22 @@ namespace Dortedex.Genius.GeniusExcel
 								// with non-alphanumerics stripped; if it still clashes the
 								// operation is skipped. For example a second "GetRate" becomes
 								// "GetRate_Fx", then "GetRate_Fx_ServerA".
-								if(nameTokes.Contains(operationName.ToLower())) 
+								if(functionNames.Contains(operationName.ToLower())) 
 								{
 									operationName = ReplaceSpacesWithUnderline(operationName + "_" + service.Name);
 								}
 								
-								if(nameTokes.Contains(operationName.ToLower())) 
+								if(functionNames.Contains(operationName.ToLower())) 
 								{
 									operationName = operationName + "_" + Regex.Replace(server.Name, "[^A-Za-z0-9]", string.Empty);
 								}
 								
-								if(nameTokes.Contains(operationName.ToLower()))
+								if(functionNames.Contains(operationName.ToLower()))
 								{
 									continue;
 								}
 								
-								nameTokes.Add(operationName.ToLower());
+								functionNames.Add(operationName.ToLower());
 
 								builder.Append(CreateFunction
                                (server.Namespace
@@ -111,8 +111,8 @@ namespace Dortedex.Genius.GeniusExcel
 			// WriteRaw copies the text unchanged; the writer adds no escaping or formatting.
 			using (StringWriter sw = new StringWriter(sb)) 
 			{
-				XmlTextWriter sb2 = new XmlTextWriter(sw);
-				sb2.WriteRaw(builder.ToString());
+				XmlTextWriter writer = new XmlTextWriter(sw);
+				writer.WriteRaw(builder.ToString());
 			}
 			
 			return sb.ToString();
@@ -243,7 +243,7 @@ namespace Dortedex.Genius.GeniusExcel
 		/// the text is trimmed and cut to Excel's 255-character limit before escaping. Escaping
 		/// runs after the cut and can make the literal longer than 255.
 		/// </summary>
-		private static string EncodeName(string s)
+		private static string EncodeDescription(string s)
 		{
             // Replace any smart quotes with ASCII quotes.  Note that this is only required for the description.
             string temp = s.Replace('“', '"').Replace('”', '"').Replace(Environment.NewLine, " ");
@@ -329,11 +329,11 @@ namespace Dortedex.Genius.GeniusExcel
 
             if (Settings.UseMultithreadedFunctions)
             {
-                codeB.Append(@"[ExcelFunction(Name=""" + operationName + @""", Description=""" + EncodeName(operation.Description) + @""", IsThreadSafe=true, HelpTopic=""" + helpTopic + @""")]" + Environment.NewLine);
+                codeB.Append(@"[ExcelFunction(Name=""" + operationName + @""", Description=""" + EncodeDescription(operation.Description) + @""", IsThreadSafe=true, HelpTopic=""" + helpTopic + @""")]" + Environment.NewLine);
             }
             else
             {
-                codeB.Append(@"[ExcelFunction(Name=""" + operationName + @""", Description=""" + EncodeName(operation.Description) + @""", HelpTopic=""" + helpTopic + @""")]" + Environment.NewLine);
+                codeB.Append(@"[ExcelFunction(Name=""" + operationName + @""", Description=""" + EncodeDescription(operation.Description) + @""", HelpTopic=""" + helpTopic + @""")]" + Environment.NewLine);
             }
 			codeB.Append("public static object " + operationName + "(");
 			
@@ -348,11 +348,11 @@ namespace Dortedex.Genius.GeniusExcel
 					// double serial or as text; the body converts them to local dt variables.
 					if (ip.DataType == "System.DateTime")
 					{
-						codeB.Append(@"[ExcelArgument(Description=""" + EncodeName(ip.Description) + @""", Name=""" + ReplaceSpacesWithUnderline(ip.Name) + @""")] System.Object " + ReplaceSpacesWithUnderline(ip.Name));
+						codeB.Append(@"[ExcelArgument(Description=""" + EncodeDescription(ip.Description) + @""", Name=""" + ReplaceSpacesWithUnderline(ip.Name) + @""")] System.Object " + ReplaceSpacesWithUnderline(ip.Name));
 					}
 					else
 					{
-						codeB.Append(@"[ExcelArgument(Description=""" + EncodeName(ip.Description) + @""", Name=""" + ReplaceSpacesWithUnderline(ip.Name) + @""")] " + TypeName(ip.DataType) + " " + ReplaceSpacesWithUnderline(ip.Name));
+						codeB.Append(@"[ExcelArgument(Description=""" + EncodeDescription(ip.Description) + @""", Name=""" + ReplaceSpacesWithUnderline(ip.Name) + @""")] " + TypeName(ip.DataType) + " " + ReplaceSpacesWithUnderline(ip.Name));
 					}
 					if (counter < operation.InputParameters.Count) 
 					{
