@@ -34,7 +34,7 @@ namespace Dortedex.Genius.GeniusExcel.DataAccess
             }
         }
 
-        public void LogOperationCall(EventLogEntryType category, string message)
+        public void WriteEntry(EventLogEntryType category, string message)
         {
             try
             {

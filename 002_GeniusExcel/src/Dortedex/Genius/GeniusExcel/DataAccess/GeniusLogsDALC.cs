@@ -21,7 +21,7 @@ namespace Dortedex.Genius.GeniusExcel.DataAccess
         {
             try
             {
-                lock (logger) logger.LogOperationCall(category, details);
+                lock (logger) logger.WriteEntry(category, details);
             }
             catch (Exception)
             {
