@@ -293,17 +293,17 @@ namespace GeniusExcel.Functions
         /// Example: if you have a list of meat, and you only want to change the cache of some of them in a complex workbook.
         /// </summary>
         /// <param name="serverId">Server Id</param>
-        /// <param name="sericeId">Service Id</param>
+        /// <param name="serviceId">Service Id</param>
         /// <param name="operationId">Operation id</param>
         /// <param name="duration">String ofseconds that the cache should become in (String becuase of error in Excel .NET), or "invalidate" to drop the operation's cached results</param>
         /// <param name="expirationTime">Time of day ("HH:mm") at which cached results expire, or empty</param>
         /// <param name="cachePastDatesOnly">"True" to keep results for today or later dates only for the default duration</param>
-        public static void ChangeCacheDuration(string serverId, string sericeId, string operationId, string duration, string expirationTime, string cachePastDatesOnly)
+        public static void ChangeCacheDuration(string serverId, string serviceId, string operationId, string duration, string expirationTime, string cachePastDatesOnly)
         {
             try
             {
                 // Looked up by ids rather than names, unlike Execute.
-                Operation operation = MetaDataManager.GetOperationByIds(serverId, sericeId, operationId);
+                Operation operation = MetaDataManager.GetOperationByIds(serverId, serviceId, operationId);
 
                 if (operation != null)
                 {

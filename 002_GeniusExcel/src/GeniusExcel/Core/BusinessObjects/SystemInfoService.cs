@@ -28,9 +28,9 @@ namespace GeniusExcel.Core.BusinessObjects
                 FileVersionInfo fileVersionInfo = Process.GetCurrentProcess().MainModule.FileVersionInfo;
                 info.OtherInformation = "Excel " + fileVersionInfo.FileVersion;
             }
-            catch (Exception ex0)
+            catch (Exception ex)
             {
-                info.OtherInformation = ex0.Message;
+                info.OtherInformation = ex.Message;
             }
 
             // The bitness suffix is added even after a failure message.
@@ -45,12 +45,12 @@ namespace GeniusExcel.Core.BusinessObjects
 
             try
             {
-                Version v1 = Assembly.GetExecutingAssembly().GetName().Version;
-                info.ApplicationVerion = "Kodiak Excel " + v1.Major.ToString() + "." + v1.Minor.ToString() + "." + v1.Build.ToString();
+                Version version = Assembly.GetExecutingAssembly().GetName().Version;
+                info.ApplicationVerion = "Kodiak Excel " + version.Major.ToString() + "." + version.Minor.ToString() + "." + version.Build.ToString();
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-               info.ApplicationVerion = ex2.Message;
+               info.ApplicationVerion = ex.Message;
             }
 
             return info;

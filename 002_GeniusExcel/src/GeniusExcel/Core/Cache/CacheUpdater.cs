@@ -12,7 +12,7 @@ namespace GeniusExcel.Core.Cache
     using GeniusExcel.Core;
 
     /// <summary>
-    /// Report is never written in the shown code, so it stays empty.
+    /// Report is never written, so it stays empty.
     /// </summary>
     public class CacheUpdater
     {
@@ -49,7 +49,7 @@ namespace GeniusExcel.Core.Cache
                             continue;
                         }
 
-                        Stopwatch watch1 = Stopwatch.StartNew();
+                        Stopwatch serverWatch = Stopwatch.StartNew();
                         
                         List<Operation> ops = this.UpdateCache(server);
                         // The server is saved only when at least one operation changed.
@@ -59,7 +59,7 @@ namespace GeniusExcel.Core.Cache
                         }
                         updatedOperations.AddRange(ops);
 
-                        Logger.Trace("Updated cache for:" + server.Name, "Duration" + watch1.Elapsed.TotalSeconds.ToString() + " number of modified operations:" + ops.Count.ToString());
+                        Logger.Trace("Updated cache for:" + server.Name, "Duration" + serverWatch.Elapsed.TotalSeconds.ToString() + " number of modified operations:" + ops.Count.ToString());
                     }
                 }
             }
@@ -104,22 +104,22 @@ namespace GeniusExcel.Core.Cache
                         }
                     }
                 }
-                CacheInvalidationsResponse ci = null;
+                CacheInvalidationsResponse invalidations = null;
                 // A failed call is logged and treated as no invalidations, so the cache keeps its
                 // contents.
                 try
                 {
-                    ci = service.GetCacheInvalidations(lastInvalidated);
+                    invalidations = service.GetCacheInvalidations(lastInvalidated);
                 }
-                catch (Exception ex1)
+                catch (Exception ex)
                 {
-                    Logger.Error(ex1);
+                    Logger.Error(ex);
                 }
-                if (ci != null)
+                if (invalidations != null)
                 {
 
 
-                    foreach (CacheInvalidation invalidation in ci.CacheInvalidations)
+                    foreach (CacheInvalidation invalidation in invalidations.CacheInvalidations)
                     {
                         bool done = false;
                         //Slightly more inefficent to search through so many variables.  But this prevents us from having to build an index.

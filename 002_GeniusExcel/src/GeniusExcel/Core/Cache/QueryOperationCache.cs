@@ -117,7 +117,7 @@ namespace GeniusExcel.Core.Cache
 		protected override void Save()
 		{
 			System.Diagnostics.Stopwatch stopwatch = System.Diagnostics.Stopwatch.StartNew();
-      int num = 0;
+      int itemCount = 0;
 			try
 			{
 				if (ShouldSaveToFile())
@@ -125,7 +125,7 @@ namespace GeniusExcel.Core.Cache
 					// Expired files are removed from disk and memory before the current items are
 					// written.
 					DeleteExpiredCacheFiles();
-					num = items.Count;
+					itemCount = items.Count;
 					List<CacheItem> list = new List<CacheItem>();
 					// Items are collected into a separate list first so the dictionary is not
 					// enumerated while SaveCacheItem runs.
@@ -136,11 +136,11 @@ namespace GeniusExcel.Core.Cache
 							list.Add(cacheItem);
 						}
 					}
-					foreach (CacheItem message in list)
+					foreach (CacheItem item in list)
 					{
-						SaveCacheItem(message);
+						SaveCacheItem(item);
 					}
-					GeniusExcel.Core.Logging.Logger.Trace("QueryOperation Save " + Key + " # of items: " + num + " took:" + stopwatch.Elapsed.TotalSeconds, "");
+					GeniusExcel.Core.Logging.Logger.Trace("QueryOperation Save " + Key + " # of items: " + itemCount + " took:" + stopwatch.Elapsed.TotalSeconds, "");
 					// After a save, memory is cleared and later lookups reload items from their
 					// files through GetCacheItem.
 					ClearMemory();
@@ -205,10 +205,10 @@ namespace GeniusExcel.Core.Cache
 								// The body is read and decompressed only after the header shows
 								// the item has not expired; an expired or empty file falls through
 								// to the delete below.
-								string text2 = sr.ReadToEnd();
-								if (!string.IsNullOrEmpty(text2))
+								string body = sr.ReadToEnd();
+								if (!string.IsNullOrEmpty(body))
 								{
-                  string decompressedText = StringCompressor.DecompressString(text2);
+                  string decompressedText = StringCompressor.DecompressString(body);
                   cacheItem.DataSet = JsonConvert.DeserializeObject<DataSet>(decompressedText);
 									return cacheItem;
 								}
