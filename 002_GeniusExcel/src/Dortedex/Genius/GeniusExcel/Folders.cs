@@ -13,20 +13,7 @@ namespace Dortedex.Genius.GeniusExcel
                 // "Logs\\" or a file name.
                 string appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\Kodi\KodiakExcel\";
 
-                // A failure to create the folder is ignored, and the path is still returned.
-                try
-                {
-                    if (!Directory.Exists(appDataPath))
-                    {
-                        Directory.CreateDirectory(appDataPath);
-                    }
-                }
-
-                catch (Exception)
-                {
-                }
-
-                return appDataPath;
+                return CreateFolder(appDataPath);
             }
         }
 
@@ -46,8 +33,7 @@ namespace Dortedex.Genius.GeniusExcel
         }
 
         /// <summary>
-        /// As for ApplicationData_GeniusExcel, a failure to create the folder is ignored, and the
-        /// path is still returned.
+        /// A failure to create the folder is ignored, and the path is still returned.
         /// </summary>
         private static string CreateFolder(string path)
         {
