@@ -121,12 +121,13 @@ namespace GeniusExcel.Code
                 parameters.Add(value);
             }
 
-            DataSet result = queryCache.GetValue(operation, parameters.ToArray());
+            string[] values = parameters.ToArray();
+            DataSet result = queryCache.GetValue(operation, values);
             if (result == null)
             {
                 Server server = MetaDataManager.GetServer(operation.ServerID);
-                result = new QueryService(server).ExecuteDataSet(operation.ServiceID, operation.Name, parameters.ToArray());
-                queryCache.Insert(operation, parameters.ToArray(), result);
+                result = new QueryService(server).ExecuteDataSet(operation.ServiceID, operation.Name, values);
+                queryCache.Insert(operation, values, result);
             }
 
             return ToHtml(operation, result.Tables[0], request.QueryString["cols"], request.QueryString["sort"], request.QueryString["ShowHeader"] != "False");
