@@ -25,10 +25,6 @@ namespace GeniusExcel.Functions
         /// </summary>
         private const bool useLog = false; 
         /// <summary>
-        /// Default value for cache duration of calls. 15 seconds
-        /// </summary>
-        private const int DEFAULT_CACHE_DURATION = 15; 
-        /// <summary>
         /// Internal representation of null results
         /// </summary>
         private const string NULLVALUE = "#NV#"; 
