@@ -55,6 +55,9 @@ namespace GeniusExcel.Tests
 
             Assert.True(OperationLogger.ClearLogs(true));
             Assert.DoesNotContain(Directory.GetFiles(logs), f => f.ToLower().Contains("operationcalls"));
+            Assert.Empty(OperationLogger.GetOperationCalls().Tables[0].Rows);
+            OperationLogger.SaveLogs();
+            Assert.DoesNotContain(Directory.GetFiles(logs), f => f.ToLower().Contains("operationcalls"));
         }
 
         [Fact]

@@ -134,6 +134,9 @@ namespace Dortedex.Genius.GeniusExcel.Helpers
             Exception err = null;
             try
             {
+                if (removeToday)
+                    operationCalls.Clear(); // the day's calls held in memory go with the day's file
+
                 string[] files = Directory.GetFiles(logPath);
                 foreach (string file in files)
                 {
